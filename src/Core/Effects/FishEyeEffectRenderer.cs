@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Classes.Core.Effects
+{
+	public class FishEyeEffectRenderer : MonoBehaviour
+	{
+		public Camera Camera;
+		public float Displacement;
+		public Material Material;
+
+		private void OnRenderImage(RenderTexture s, RenderTexture d)
+		{
+			if (Camera != null && Material != null)
+			{
+				// Pushed every frame, so tweening the field alone drives the shader.
+				Material.SetFloat("_Distortion", Displacement);
+				Graphics.Blit(s, d, Material);
+			}
+		}
+	}
+}

@@ -1,0 +1,72 @@
+using Classes.Core;
+using Classes.Core.States;
+using Classes.Core.Utils.Extensions;
+using UnityEngine;
+
+namespace Classes.Impl.Levels.Chunks.Environment
+{
+    /// <summary>
+    /// Background that moves against the camera's vertical motion to create parallax.
+    /// </summary>
+    public class LevelBackground : SingletonBehaviour<LevelBackground>
+    {
+        #region --- Parallax ---
+        public float ParallaxVelocity = 0.2f;
+
+        public bool IsParallaxActive;
+
+        private float previousCameraPosition;
+
+        public void DisableParallax()
+        {
+            IsParallaxActive = false;
+        }
+
+        public void EnableParallax()
+        {
+            IsParallaxActive = true;
+
+            previousCameraPosition = GameState<GameplayController>.Instance.Camera.transform.GetPositionY();
+
+            // Snaps the background to the camera height, so parallax starts from an aligned
+            // position.
+            transform.SetPositionY(GameState<GameplayController>.Instance.Camera.transform.GetPositionY());
+        }
+
+        private void InitializeParallax()
+        {
+            // The lambda cannot be removed later, so the listener stays for the background's whole
+            // lifetime.
+            GameMessenger.AddEventListener<bool>("LevelStarted", b => EnableParallax());
+        }
+
+        private void UpdateParallaxIfNeeded()
+        {
+            if (!IsParallaxActive)
+            {
+                return;
+            }
+
+            float newPos = GameState<GameplayController>.Instance.Camera.transform.GetPositionY();
+            float position = (previousCameraPosition - newPos) * ParallaxVelocity;
+            // The camera delta is also multiplied by deltaTime, so the background shifts less at
+            // higher frame rates.
+            transform.Translate(0f, position * Time.deltaTime, 0f);
+
+            previousCameraPosition = newPos;
+        }
+        #endregion
+
+        #region --- MonoBehaviour ---
+        private void Awake()
+        {
+            InitializeParallax();
+        }
+
+        private void Update()
+        {
+            UpdateParallaxIfNeeded();
+        }
+        #endregion
+    }
+}

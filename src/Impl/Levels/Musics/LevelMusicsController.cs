@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using Classes.Core;
+using Classes.Core.Utils.Extensions;
+using DG.Tweening;
+using UnityEngine;
+
+namespace Classes.Impl.Levels.Musics {
+    public class LevelMusicsController : SingletonBehaviour<LevelMusicsController> {
+        [System.Serializable]
+        public class LevelMusicClip {
+            public AudioClip Clip;
+            public float Volume;
+            public float Pitch = 1;
+        }
+
+        public List<LevelMusicClip> Clips;
+
+        public LevelMusicClip CurrentClip { get; private set; }
+
+        public AudioSource MusicsAudioSource;
+
+        public float StartFadeDuration = 0.4f;
+        public float StopFadeDuration = 0.9f;
+        public float StartDelay = 1f;
+        public float PauseFadeInDuration = 0.3f;
+        public float PauseFadeOutDuration = 0.3f;
+
+        public void ApplyCurrentClip () {
+            var gift = Customization.CustomizationController.Instance.GetSelectedItemOfType<Customization.MusicsCustomizationItem>();
+            
+            // A selected music customization item wins only if it actually has a clip; otherwise a
+            // random clip from Clips is used.
+            if (gift != null && gift.Clip.Clip != null) {
+                CurrentClip = gift.Clip;
+            }
+            else {
+                CurrentClip = Clips.NonRecurringRandom();
+            }    
+        }
+
+        public void StartWithFade () {
+        }
+
+        public void StartWithFadeDelayed () {
+        }
+
+        public void Stop () {
+        }
+
+        public void StopWithFade () {
+        }
+
+        public void StopWithFadeAndPitch () {
+        }
+
+        private void InitializeEvents() {
+            GameMessenger.AddEventListener<bool>("LevelStarted", delegate(bool withPreview) {
+                StartWithFadeDelayed();
+            });
+            GameMessenger.AddEventListener("LevelFailed", delegate {
+                StopWithFadeAndPitch();
+            });
+            GameMessenger.AddEventListener("PreviousLevelDeactivated", delegate {
+                Stop();
+            });
+            GameMessenger.AddEventListener("LevelCompleted", delegate {
+                // The next clip is chosen at level completion so it is ready for the next level.
+                ApplyCurrentClip();
+				StopWithFade();
+            });
+            GameMessenger.AddEventListener(UI.UILevelPopupController.ShowEN, delegate {
+                var context = UI.UILevelPopupController.Instance.CurrentActiveContent;
+                if (MusicsAudioSource != null && context != null) {
+                    // Music pauses only for the menu in the MenuAquarium state. The cast assumes
+                    // every Menu content is a UILevelMenuPopup.
+                    if (context.Type == UI.UILevelPopupContentType.Menu
+                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuState.MenuAquarium
+                        && MusicsAudioSource.isPlaying) {
+                        // Runs on unscaled time because the popup has already paused gameplay
+                        // before ShowEN is broadcast.
+                        MusicsAudioSource.DOFade(0, PauseFadeInDuration)
+                            .SetUpdate(true)
+                            .OnComplete(MusicsAudioSource.Stop);
+                    }
+                }
+            });
+            GameMessenger.AddEventListener(UI.UILevelPopupController.HideEN, delegate {
+                // CurrentActiveContent is already null at HideEN, so LastShownContent is used to
+                // find out which popup closed.
+                var lastShownContext = UI.UILevelPopupController.Instance.LastShownContent;
+                if (MusicsAudioSource != null
+                    && lastShownContext != null
+                    && lastShownContext.Type == UI.UILevelPopupContentType.Menu
+                    && ((UI.UILevelMenuPopup) lastShownContext).CurrentContext == UI.UILevelMenuState.MenuAquarium) {
+                    StartWithFade();
+                }
+            });
+        }
+
+        private void Awake() {
+            InitializeEvents();
+            ApplyCurrentClip();
+        }
+    }
+}
