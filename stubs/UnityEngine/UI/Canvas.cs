@@ -1,0 +1,21 @@
+// Stand-in for Unity's Canvas and CanvasGroup: state only (Engine.VisibleTexts reads the group alpha).
+namespace UnityEngine
+{
+    public sealed class Canvas : Behaviour
+    {
+    }
+
+    public sealed class CanvasGroup : Behaviour
+    {
+        private float m_Alpha = 1f;
+
+        public float alpha
+        {
+            get => m_Alpha;
+            set => m_Alpha = Mathf.Clamp01(value);
+        }
+
+        public bool interactable { get; set; } = true;
+        public bool blocksRaycasts { get; set; } = true;
+    }
+}
