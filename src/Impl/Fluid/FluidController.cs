@@ -314,11 +314,13 @@ namespace Classes.Impl.Fluid {
             InitializeCollisions();
             InitializeFluidGrid();
             InitializeCollisionsCulling();
+            InitializeGyroscopeBasedWind();
             ApplyCurrentQuality();
         }
 
         private void Update() {
             ApplyCurrentQualityIfNeeded();
+            UpdateGyroscopeBasedWindForce();
         }
     }
 }

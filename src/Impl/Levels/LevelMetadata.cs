@@ -24,13 +24,14 @@ namespace Classes.Impl.Levels
             stringBuilder.AppendLine("#" + this.Number);
             stringBuilder.AppendLine("LevelMetadata.IsUpsideDown: " + this.IsUpsideDown);
             stringBuilder.AppendLine("LevelMetadata.Chunks:");
-            stringBuilder.AppendLine("LevelMetadata.TutorialId: " +
-                                     (string.IsNullOrEmpty(this.TutorialId) ? "none" : this.TutorialId));
 
-            // Chunk indexes follow all other lines, after the tutorial line rather than under the
-            // Chunks heading; negative values mark flipped chunks.
+            // Negative values mark flipped chunks.
             foreach (int chunksIndex in this.ChunksIndexes)
                 stringBuilder.Append(chunksIndex + " ");
+
+            stringBuilder.AppendLine();
+            stringBuilder.AppendLine("LevelMetadata.TutorialId: " +
+                                     (string.IsNullOrEmpty(this.TutorialId) ? "none" : this.TutorialId));
 
             return stringBuilder.ToString();
         }

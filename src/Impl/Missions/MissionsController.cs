@@ -108,9 +108,9 @@ namespace Classes.Impl.Missions
                 return;
             }
 
-            // Uses the pregenerated order while CurrentMissionNumber is below Count - 1. From
-            // there on it picks at random, so the list's last entry is never used.
-            MissionBase mission = CurrentMissionNumber < PreGeneratedMissionsIndexes.Count - 1 ? AllMissions[PreGeneratedMissionsIndexes[CurrentMissionNumber]] : AllMissions.NonRecurringRandom();
+            // Uses the pregenerated order while CurrentMissionNumber is within the list. From
+            // there on it picks at random.
+            MissionBase mission = CurrentMissionNumber < PreGeneratedMissionsIndexes.Count ? AllMissions[PreGeneratedMissionsIndexes[CurrentMissionNumber]] : AllMissions.NonRecurringRandom();
             // When MissionToTest is set, it overrides both the pregenerated pick and the random
             // pick.
             if (MissionToTest != null)

@@ -119,7 +119,7 @@ namespace Classes.Impl.Missions
 
         public void ScaleHide()
         {
-            Root.transform.DOScale(0f, .2f);
+            Root.transform.DOScale(0f, .2f).SetUpdate(true);
         }
 
         private Classes.Core.DelayedEvent showDelayedEvent;
@@ -188,9 +188,9 @@ namespace Classes.Impl.Missions
                     {
                         if (content.Type == UILevelPopupContentType.Menu)
                         {
-                            // Shrinks the panel only when the menu popup opens in its Locked
+                            // Shrinks the panel only when the menu popup opens in its Pause
                             // context.
-                            if (((UILevelMenuPopup)content).CurrentContext == UILevelMenuPopup.MenuContext.Locked)
+                            if (((UILevelMenuPopup)content).CurrentContext == UILevelMenuPopup.LevelMenuContext.Pause)
                             {
                                 ScaleHide();
                             }

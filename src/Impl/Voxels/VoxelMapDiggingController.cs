@@ -5,7 +5,6 @@ using HedgehogTeam.EasyTouch;
 using Classes.Core;
 using Classes.Core.Sound;
 using Classes.Core.Effects;
-using Classes.Impl.Manager;
 using Classes.Impl.Levels;
 using Classes.Impl.Levels.Chunks;
 using Classes.Impl.Levels.Chunks.Environment;

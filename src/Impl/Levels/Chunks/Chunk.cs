@@ -6,7 +6,6 @@ using Classes.Impl.Voxels;
 using Classes.Impl.Voxels.Core;
 using System;
 using Classes.Core;
-using Classes.Modules.Serialization;
 
 namespace Classes.Impl.Levels.Chunks
 {

@@ -38,19 +38,36 @@ namespace Classes.Impl.Levels.Musics {
             }    
         }
 
+        /// <summary>
+        /// Plays the current clip at its pitch, fading in to its volume. Fades run on unscaled
+        /// time, as popups pause gameplay.
+        /// </summary>
         public void StartWithFade () {
+            MusicsAudioSource.clip = CurrentClip.Clip;
+            MusicsAudioSource.pitch = CurrentClip.Pitch;
+            MusicsAudioSource.volume = 0;
+            MusicsAudioSource.Play();
+            MusicsAudioSource.DOFade(CurrentClip.Volume, StartFadeDuration).SetUpdate(true);
         }
 
         public void StartWithFadeDelayed () {
+            GameScheduler.Schedule(StartDelay, StartWithFade);
         }
 
         public void Stop () {
+            MusicsAudioSource.Stop();
         }
 
         public void StopWithFade () {
+            MusicsAudioSource.DOFade(0, StopFadeDuration).SetUpdate(true).OnComplete(Stop);
         }
 
+        /// <summary>
+        /// The pitch drops to zero with the volume, like a record slowing down.
+        /// </summary>
         public void StopWithFadeAndPitch () {
+            DOTween.To(() => MusicsAudioSource.pitch, pitch => MusicsAudioSource.pitch = pitch, 0, StopFadeDuration).SetUpdate(true);
+            StopWithFade();
         }
 
         private void InitializeEvents() {
@@ -71,10 +88,10 @@ namespace Classes.Impl.Levels.Musics {
             GameMessenger.AddEventListener(UI.UILevelPopupController.ShowEN, delegate {
                 var context = UI.UILevelPopupController.Instance.CurrentActiveContent;
                 if (MusicsAudioSource != null && context != null) {
-                    // Music pauses only for the menu in the MenuAquarium state. The cast assumes
+                    // Music pauses only for the menu in the Pause context. The cast assumes
                     // every Menu content is a UILevelMenuPopup.
                     if (context.Type == UI.UILevelPopupContentType.Menu
-                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuState.MenuAquarium
+                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause
                         && MusicsAudioSource.isPlaying) {
                         // Runs on unscaled time because the popup has already paused gameplay
                         // before ShowEN is broadcast.
@@ -91,7 +108,7 @@ namespace Classes.Impl.Levels.Musics {
                 if (MusicsAudioSource != null
                     && lastShownContext != null
                     && lastShownContext.Type == UI.UILevelPopupContentType.Menu
-                    && ((UI.UILevelMenuPopup) lastShownContext).CurrentContext == UI.UILevelMenuState.MenuAquarium) {
+                    && ((UI.UILevelMenuPopup) lastShownContext).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
                     StartWithFade();
                 }
             });

@@ -4,7 +4,6 @@ using UnityEngine;
 using DG.Tweening;
 using Classes.Core.Effects;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
-using Classes.Impl.Levels.Wind;
 
 namespace Classes.Impl.Levels.UI
 {

@@ -169,7 +169,7 @@ namespace Classes.Impl.Levels.UI {
 								this.LastShownContent = c;
 								GemsAmountLabel.gameObject.SetActive(true);
 								GemsAmountLabel.transform.localScale = Vector3.zero;
-								GemsAmountLabel.transform.DOScale(1, 0.3f).SetEase(Ease.OutBack);
+								GemsAmountLabel.transform.DOScale(1, 0.3f).SetEase(Ease.OutBack).SetUpdate(true);
 								// Gameplay is paused before the ShowEN broadcast, so listeners
 								// already see the game paused.
 								GameState<GameplayController>.Instance.PauseGameplay();

@@ -7,9 +7,7 @@ using Classes.Core.External.Social;
 using Classes.Core.Sound;
 using Classes.Core.States;
 using Classes.Impl.Ads;
-using Classes.Impl.GameData;
 using Classes.Impl.Levels;
-using Classes.Impl.Levels.Chunks.Environment.Ground;
 using Classes.Impl.Levels.UI;
 
 namespace Classes.Impl.Levels.UpsideDown

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Scripting;
 using Extensions.Demigiant.DOTweenPro;
 using UnityEngine.UI;
 
@@ -9,15 +8,13 @@ using Classes.Core.States;
 using Classes.Core.Sound;
 using Classes.Core.Utils.Extensions;
 using Classes.Impl.Fluid;
-using Classes.Impl.Fluid.VisiblePlatforms;
-using Classes.Modules.Serialization;
-using Oni;
+using static Oni;
 
 namespace Classes.Impl.Levels.Chunks.Environment
 {
     /// <summary>
-    /// A level item that absorbs fluid particles and explodes once more than FluidsToExplode of
-    /// them have hit it.
+    /// A level item that absorbs fluid particles and explodes once FluidsToExplode of them have
+    /// hit it.
     /// </summary>
     public class Explosive : LevelCollideableItem
     {
@@ -75,8 +72,9 @@ namespace Classes.Impl.Levels.Chunks.Environment
 
         public void Explode()
         {
-            // Each call schedules its own explosion, and isExploded is only set once the delay has
-            // passed, so contacts arriving during the delay can schedule more explosions.
+            // Marked at once, so contacts arriving during the delay cannot schedule more
+            // explosions.
+            isExploded = true;
             GameScheduler.Schedule(ExplosionDelay, () =>
                                                    {
                                                        if (FXPrefab != null)
@@ -86,7 +84,6 @@ namespace Classes.Impl.Levels.Chunks.Environment
                                                            fx.transform.parent = transform.parent;
                                                        }
 
-                                                       isExploded = true;
                                                        Destroy(gameObject);
 
                                                        // Broadcast after Destroy, which Unity applies at
@@ -122,8 +119,8 @@ namespace Classes.Impl.Levels.Chunks.Environment
             FluidController.Instance.KillFluidParticleByContact(c);
 
 
-            // Strictly greater than, so it takes FluidsToExplode + 1 particles to explode.
-            if (currentFluids > FluidsToExplode)
+            // Like Gem's target: the FluidsToExplode-th particle sets it off.
+            if (currentFluids >= FluidsToExplode)
             {
                 Explode();
 

@@ -9,7 +9,6 @@ using Classes.Core.Utils.Extensions;
 using Classes.Impl.Fluid;
 using Classes.Impl.Levels.Chunks;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
-using Classes.Modules.Serialization;
 
 namespace Classes.Impl.Levels.Chunks.Environment
 {

@@ -4,9 +4,8 @@ using Classes.Core;
 using Classes.Core.Utils.Extensions;
 using Classes.Impl.Customization;
 using Classes.Impl.Fluid;
-using Classes.Modules.Serialization;
 using DG.Tweening;
-using Oni;
+using static Oni;
 using UnityEngine;
 
 namespace Classes.Impl.Levels.Chunks.Environment
@@ -101,8 +100,7 @@ namespace Classes.Impl.Levels.Chunks.Environment
 
             CurrentFluids++;
 
-            // Uses >= while Explosive uses >, so a gem with TargetFluids 3 is collected on the
-            // third particle.
+            // Uses >=, so a gem with TargetFluids 3 is collected on the third particle.
             if (CurrentFluids >= TargetFluids)
             {
                 Collect();

@@ -49,9 +49,7 @@ namespace Classes.Impl.Levels.Chunks.Environment
 
             float newPos = GameState<GameplayController>.Instance.Camera.transform.GetPositionY();
             float position = (previousCameraPosition - newPos) * ParallaxVelocity;
-            // The camera delta is also multiplied by deltaTime, so the background shifts less at
-            // higher frame rates.
-            transform.Translate(0f, position * Time.deltaTime, 0f);
+            transform.Translate(0f, position, 0f);
 
             previousCameraPosition = newPos;
         }

@@ -3,7 +3,7 @@ using UnityEngine;
 using Obi;
 using Classes.Core.Utils.Extensions;
 using Classes.Impl.Fluid;
-using Oni;
+using static Oni;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
 using System;
 

@@ -107,9 +107,8 @@ namespace Classes.Impl.Levels.Chunks.Environment
                 delta = Mathf.Abs(delta);
             }
 
-            // Also multiplied by deltaTime. A 10° turn with a factor of 2 at 60 fps gives about
-            // 0.33 units.
-            float velocity = delta * MovementRotationFactor * Time.deltaTime;
+            // A 10° turn with a factor of 2 moves the target 20 units, whatever the frame rate.
+            float velocity = delta * MovementRotationFactor;
 
             if (!UseYAxis)
             {

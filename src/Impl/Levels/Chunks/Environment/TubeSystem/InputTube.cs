@@ -5,7 +5,6 @@ using Classes.Core.Effects;
 using UnityEngine;
 using Classes.Impl.Fluid;
 using Classes.Core.Sound;
-using Classes.Core.Utils.Attributes;
 using UnityEngine.Events;
 using TMPro;
 

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Classes.Core.Sound;
-using Classes.Core.Utils.Attributes;
 using UnityEngine;
 
 namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem {

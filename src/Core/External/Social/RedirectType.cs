@@ -1,0 +1,7 @@
+namespace Classes.Core.External.Social
+{
+	public enum RedirectType
+	{
+		RatingPage
+	}
+}

@@ -1,0 +1,8 @@
+namespace Classes.Impl.Overlay.Windows
+{
+    public enum OverlayWindowType
+    {
+        Shop,
+        Settings
+    }
+}
