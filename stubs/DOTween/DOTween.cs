@@ -111,6 +111,14 @@ namespace DG.Tweening
             tweens.RemoveAll(t => !t.isActive || t.isNested);
         }
 
+        /// <summary>Kills every tween that animates target; returns how many.</summary>
+        internal static int Kill(UnityEngine.Object target, bool complete)
+        {
+            var killed = tweens.FindAll(t => t.isActive && ReferenceEquals(t.target, target));
+            killed.ForEach(t => t.Kill(complete));
+            return killed.Count;
+        }
+
         internal static void Drop(DOTweenUpdater destroyed)
         {
             if (ReferenceEquals(updater, destroyed))

@@ -14,6 +14,11 @@ namespace DG.Tweening
             return DOTween.Add(new ShakeTweener(target, target.transform, duration, strength, vibrato, fadeOut));
         }
 
+        public static int DOKill(this Component target, bool complete = false)
+        {
+            return DOTween.Kill(target, complete);
+        }
+
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
         {
             return DOTween.Vector(target, () => target.position, v => target.position = v, endValue, duration, snapping: snapping);

@@ -39,10 +39,11 @@ namespace Classes.Impl.Levels.Musics {
         }
 
         /// <summary>
-        /// Plays the current clip at its pitch, fading in to its volume. Fades run on unscaled
-        /// time, as popups pause gameplay.
+        /// Plays the current clip at its pitch, fading in to its volume; a fade still running (the
+        /// pause menu's) is dropped. Fades run on unscaled time, as popups pause gameplay.
         /// </summary>
         public void StartWithFade () {
+            MusicsAudioSource.DOKill();
             MusicsAudioSource.clip = CurrentClip.Clip;
             MusicsAudioSource.pitch = CurrentClip.Pitch;
             MusicsAudioSource.volume = 0;

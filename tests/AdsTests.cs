@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Classes.Core;
+using Classes.Core.External.Ads;
+using Classes.Core.External.Ads.Impl.Ketchapp;
+using Classes.Core.External.InApp;
+using Classes.Core.Sound;
+using Classes.Core.Utils.iPhoneXSpecific;
+using Classes.Core.Utils.UI;
+using Classes.Impl.Ads;
+using EasyMobile;
+using UnityEngine;
+using UnityEngine.Host;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The game-over ad units, the Ketchapp square, the no-ads gate and the unpaid store.</summary>
+public class AdsTests
+{
+    // The ads and store objects as the scene holds them, after their first frame.
+    static GameObject BuildAds()
+    {
+        var go = new GameObject("Ads", typeof(InAppController), typeof(KetchappAdsController), typeof(IPhoneXDetection),
+            typeof(SoundController), typeof(GameAdsController));
+        go.AddComponent<AdsController>().SquareAdShowPosition = new GameObject("Square", typeof(RectTransform)).GetComponent<RectTransform>();
+        go.AddComponent<UIPreloader>().Overlay = new GameObject("Preloader");
+        go.AddComponent<UIToast>().Label = new GameObject("Toast", typeof(Text)).GetComponent<Text>();
+        Engine.Step();
+        return go;
+    }
+
+    static string SquareState(KetchappAdsController k) =>
+        (k.IsSquareAdLoading ? "loading " : "") + (k.IsSquareAdLoaded ? "loaded " : "") + (k.IsSquareAdShowed ? "shown" : "");
+
+    [Fact]
+    public void GameOverUnitsKeepTheirIntervals() => Isolated.Run(nameof(IntervalsBody));
+
+    static void IntervalsBody()
+    {
+        GameObject go = BuildAds();
+        var ads = go.GetComponent<AdsController>();
+        var ketchapp = go.GetComponent<KetchappAdsController>();
+        var game = go.GetComponent<GameAdsController>();
+        var shown = new List<int>();
+        var interstitials = new List<string>();
+        for (int n = 1; n <= 10; n++)
+        {
+            ads.CurrentGameOverNumber = n;
+            game.TryShowSquare(); // the game-over menu opens
+            if (ketchapp.IsSquareAdShowed)
+                shown.Add(n);
+            if (ketchapp.IsSquareAdLoading)
+                ketchapp.OnSquareAdLoaded(""); // the SDK answers the fetch
+            game.HideSquareIfNeeded(); // Play again
+            // This build's network provider has no interstitial: the flow goes on at once.
+            game.ShowInterstitialIfNeeded(GameAdsController.InterstitialShowContext.GameOver, isShown => interstitials.Add(n + ":" + isShown));
+        }
+        Assert.Equal(new[] { 3, 6, 9 }, shown);
+        Assert.Equal(10, interstitials.Count);
+        Assert.DoesNotContain(interstitials, s => s.EndsWith("True"));
+    }
+
+    [Fact]
+    public void KetchappSquareFollowsItsCallbacks() => Isolated.Run(nameof(SquareBody));
+
+    static void SquareBody()
+    {
+        GameObject go = BuildAds();
+        var ads = go.GetComponent<AdsController>();
+        var ketchapp = go.GetComponent<KetchappAdsController>();
+        var states = new List<string>();
+        ads.ShowSquareAd(0.5f, 0.5f); // nothing loaded: no show
+        states.Add(SquareState(ketchapp));
+        ads.RequestSquareAdIfNeeded();
+        states.Add(SquareState(ketchapp));
+        ketchapp.OnSquareAdLoaded("");
+        states.Add(SquareState(ketchapp));
+        Assert.True(ads.IsSquareAdAvailable());
+        ads.ShowSquareAd(0.5f, 0.5f);
+        states.Add(SquareState(ketchapp));
+        ads.HideSquareAd();
+        states.Add(SquareState(ketchapp));
+        Assert.Equal(new[] { "", "loading ", "loaded ", "shown", "" }, states);
+    }
+
+    [Fact]
+    public void OwnedNoAdsClosesEveryUnit() => Isolated.Run(nameof(NoAdsBody));
+
+    static void NoAdsBody()
+    {
+        InAppPurchasing.SetProductOwnedByTest("NoAds");
+        var output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        GameObject go;
+        try
+        {
+            go = BuildAds();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.DoesNotContain("promo", output.ToString()); // no start-up promo
+        Assert.True(Advertising.IsAdRemoved());
+
+        var ads = go.GetComponent<AdsController>();
+        var ketchapp = go.GetComponent<KetchappAdsController>();
+        ads.RequestSquareAdIfNeeded();
+        Assert.False(ketchapp.IsSquareAdLoading);
+        ketchapp.OnSquareAdLoaded(""); // even when the SDK has a square
+        ads.CurrentGameOverNumber = 15;
+        Assert.False(ads.GameOverSquareAd.IsAvailable || ads.GameOverInterstitial.IsAvailable);
+        Assert.False(ads.GameOverSquareAd.ShouldShowInThisGameOver || ads.GameOverInterstitial.ShouldShowInThisGameOver);
+        ads.ShowSquareAd(0.5f, 0.5f);
+        Assert.False(ketchapp.IsSquareAdShowed);
+    }
+
+    [Fact]
+    public void PurchaseIsAnsweredUnpaid() => Isolated.Run(nameof(PurchaseBody));
+
+    static void PurchaseBody()
+    {
+        GameObject go = BuildAds();
+        var finished = new List<string>();
+        GameMessenger.AddEventListener<IAPProduct, bool>(InAppController.PurchaseFinishedEN, (p, ok) => finished.Add(p.Name + ":" + ok));
+        go.GetComponent<GameAdsController>().RemoveAds();
+
+        Assert.Equal(new[] { "NoAds:False" }, finished);
+        Assert.False(UIPreloader.Instance.Overlay.activeSelf);
+        Text toast = UIToast.Instance.Label;
+        Assert.True(toast.gameObject.activeSelf);
+        Assert.Equal("Purchase failed", toast.text);
+        Assert.False(Advertising.IsAdRemoved() || InAppController.Instance.IsNoAdsProductPurchased);
+        Engine.Run(UIToast.Instance.Duration);
+        Assert.False(toast.gameObject.activeSelf);
+    }
+}
