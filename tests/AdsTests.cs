@@ -116,24 +116,4 @@ public class AdsTests
         ads.ShowSquareAd(0.5f, 0.5f);
         Assert.False(ketchapp.IsSquareAdShowed);
     }
-
-    [Fact]
-    public void PurchaseIsAnsweredUnpaid() => Isolated.Run(nameof(PurchaseBody));
-
-    static void PurchaseBody()
-    {
-        GameObject go = BuildAds();
-        var finished = new List<string>();
-        GameMessenger.AddEventListener<IAPProduct, bool>(InAppController.PurchaseFinishedEN, (p, ok) => finished.Add(p.Name + ":" + ok));
-        go.GetComponent<GameAdsController>().RemoveAds();
-
-        Assert.Equal(new[] { "NoAds:False" }, finished);
-        Assert.False(UIPreloader.Instance.Overlay.activeSelf);
-        Text toast = UIToast.Instance.Label;
-        Assert.True(toast.gameObject.activeSelf);
-        Assert.Equal("Purchase failed", toast.text);
-        Assert.False(Advertising.IsAdRemoved() || InAppController.Instance.IsNoAdsProductPurchased);
-        Engine.Run(UIToast.Instance.Duration);
-        Assert.False(toast.gameObject.activeSelf);
-    }
 }

@@ -117,9 +117,11 @@ public class MetaJobTests
     [Fact]
     public void J31_UnpaidPurchaseToastsAndAnOwnedNoAdsRemovesTheAds()
     {
-        string output = Isolated.Start("wait 1\nclick OnMenuClick\nclick OnRemoveAdsClick\nwait 0.3\nscreen");
-        InOrder(output, "> click OnRemoveAdsClick", "[screen] Menu/RemoveAdsButton: REMOVE ADS", "[screen] Toast/Label: Purchase failed");
+        string output = Isolated.Start("wait 1\nclick OnMenuClick\nclick OnRemoveAdsClick\nwait 0.3\nscreen\nwait 2\nscreen");
+        InOrder(output, "> click OnRemoveAdsClick", "[screen] Menu/RemoveAdsButton: REMOVE ADS", "[screen] Toast/Label: Purchase failed",
+                "> wait 2", "[screen] Menu/RemoveAdsButton: REMOVE ADS");
         Assert.DoesNotContain("PLEASE WAIT", output); // the preloader is hidden again
+        Assert.DoesNotContain("Purchase failed", output.Substring(output.LastIndexOf("> wait 2"))); // the toast goes after a while
         Isolated.Run(nameof(OwnedNoAdsBody));
     }
 
