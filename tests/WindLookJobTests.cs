@@ -110,8 +110,10 @@ public class WindLookJobTests
         InOrder(commands.Play("wait 0.15\nclick Hide"), "[audio] Stop Music", "[audio] Play " + clip + " on Music");
         Assert.DoesNotContain("Stop Music", commands.Play("fluid EndTube 30\nwait 0.8"));
         Assert.Contains("[audio] Stop Music", commands.Play("wait 0.2"));
-        string next = commands.Play("click OnNextLevelClick\nwait 2");
-        Assert.Contains("[audio] Play music-", next);
+        // Level 2 starts 0.6 s after the click: a pause menu opened within the delay holds the start until it closes.
+        Assert.DoesNotContain("Play music-", commands.Play("click OnNextLevelClick\nwait 1\nclick OnMenuClick\nwait 2"));
+        string next = commands.Play("click Hide\nwait 2");
+        Assert.Equal(2, next.Split("Play music-").Length); // one start
         Assert.DoesNotContain("Play " + clip, next); // not the same clip twice
     }
 }

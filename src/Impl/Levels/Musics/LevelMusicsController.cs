@@ -17,6 +17,8 @@ namespace Classes.Impl.Levels.Musics {
 
         public LevelMusicClip CurrentClip { get; private set; }
 
+        private DelayedEvent delayedStart;
+
         public AudioSource MusicsAudioSource;
 
         public float StartFadeDuration = 0.4f;
@@ -52,10 +54,11 @@ namespace Classes.Impl.Levels.Musics {
         }
 
         public void StartWithFadeDelayed () {
-            GameScheduler.Schedule(StartDelay, StartWithFade);
+            delayedStart = GameScheduler.Schedule(StartDelay, StartWithFade);
         }
 
         public void Stop () {
+            GameScheduler.Cancel(ref delayedStart);
             MusicsAudioSource.Stop();
         }
 
@@ -91,6 +94,10 @@ namespace Classes.Impl.Levels.Musics {
                 if (MusicsAudioSource != null && context != null) {
                     // Music pauses only for the menu in the Pause context. The cast assumes
                     // every Menu content is a UILevelMenuPopup.
+                    if (context.Type == UI.UILevelPopupContentType.Menu
+                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
+                        GameScheduler.Cancel(ref delayedStart);
+                    }
                     if (context.Type == UI.UILevelPopupContentType.Menu
                         && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause
                         && MusicsAudioSource.isPlaying) {
