@@ -1,13 +1,16 @@
-// The start's input commands, one a line: wait, touch, release, doubletap, click, key, fluid, screen, quit. Frames
-// run at 1/60 s; while a finger is down every frame raises a touch-down at its position. Besides the game's events
-// the run prints when the emitters start or stop and when the button wind blows.
+// The start's input commands, one a line: wait, touch, release, doubletap, click, key, fluid, turn, scroll, background,
+// foreground, screen, quit. Frames run at 1/60 s; while a finger is down every frame raises a touch-down at its
+// position. Besides the game's events the run prints when the emitters start or stop, when the button wind blows and
+// when the Ketchapp square changes state.
 using System;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using Classes.Impl.Fluid;
 using Classes.Impl.Levels;
+using Classes.Core.External.Ads.Impl.Ketchapp;
 using Classes.Impl.Levels.Chunks.Environment;
+using Classes.Impl.Levels.UI;
 using HedgehogTeam.EasyTouch;
 using UnityEngine;
 using UnityEngine.Host;
@@ -24,6 +27,7 @@ namespace Example
         Vector2 finger;
         int emittingEmitters;
         bool isWindBlowing;
+        string squareState = "hidden";
 
         /// <summary>
         /// Echoes and runs one line (blank lines and # comments are skipped); false once the line is quit.
@@ -44,9 +48,13 @@ namespace Example
                     case "touch": Touch(new Vector2(Number(words, 1), Number(words, 2))); break;
                     case "release": Release(); break;
                     case "doubletap": EasyTouch.RaiseDoubleTap(ScreenCentre); Frame(); break;
-                    case "click": Click(Word(words, 1)); break;
+                    case "click": Click(Word(words, 1), words.Length > 2 ? words[2] : null); break;
                     case "key": Key(Word(words, 1), Number(words, 2)); break;
                     case "fluid": Fluid(Word(words, 1), words.Length > 2 ? (int) Number(words, 2) : 10); break;
+                    case "turn": Turn(Word(words, 1), Number(words, 2)); break;
+                    case "scroll": Scroll(Number(words, 1)); break;
+                    case "background": Engine.SetApplicationPaused(true); break;
+                    case "foreground": Engine.SetApplicationPaused(false); break;
                     case "screen": ShowScreen(); break;
                     case "quit": return false;
                     default: Error("unknown command '" + words[0] + "'"); break;
@@ -66,6 +74,7 @@ namespace Example
 
             Engine.Step(FrameTime);
             PrintFluidChanges();
+            PrintSquareChanges();
         }
 
         void Run(float seconds)
@@ -96,6 +105,16 @@ namespace Example
             }
         }
 
+        void PrintSquareChanges()
+        {
+            KetchappAdsController ketchapp = KetchappAdsController.Instance;
+            string state = ketchapp.IsSquareAdShowed ? "shown" : ketchapp.IsSquareAdLoaded ? "loaded" : ketchapp.IsSquareAdLoading ? "requested" : "hidden";
+
+            if (state != squareState) Console.WriteLine("[ads] square " + state);
+
+            squareState = state;
+        }
+
         // The first touch puts the finger down (touch start); a touch while it is down moves it. A frame runs.
         void Touch(Vector2 position)
         {
@@ -120,9 +139,11 @@ namespace Example
         }
 
         // A UI button: the public parameterless method of the first active, enabled script (hierarchy order) that has
-        // it; "Owner.Method" picks the script by its type or its object's name. A frame runs.
-        void Click(string handler)
+        // it; "Owner.Method" picks the script by its type or its object's name. With an argument, a method of one string
+        // parameter is called with it, as a native SDK's UnitySendMessage does. A frame runs.
+        void Click(string handler, string argument)
         {
+            Type[] parameters = argument == null ? Type.EmptyTypes : new[] { typeof(string) };
             int dot = handler.LastIndexOf('.');
             string owner = dot < 0 ? null : handler.Substring(0, dot);
             string name = handler.Substring(dot + 1);
@@ -131,7 +152,7 @@ namespace Example
             {
                 foreach (MonoBehaviour script in root.GetComponentsInChildren<MonoBehaviour>())
                 {
-                    MethodInfo method = script.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
+                    MethodInfo method = script.GetType().GetMethod(name, BindingFlags.Public | BindingFlags.Instance, null, parameters, null);
 
                     if (!script.enabled || method == null || !method.DeclaringType.IsSubclassOf(typeof(MonoBehaviour))) continue;
 
@@ -139,7 +160,7 @@ namespace Example
 
                     try
                     {
-                        method.Invoke(script, null);
+                        method.Invoke(script, argument == null ? null : new object[] { argument });
                     }
                     catch (TargetInvocationException e)
                     {
@@ -169,18 +190,24 @@ namespace Example
                                             fluid.FakeFluidWindGyroscopeRotation, fluid.GyroscopeWind.intensity));
         }
 
-        // The physics stand-in: up to count live particles reach the collider of the first active object of that name
-        // in the current level (an item's UnityCollider, else the object's own collider). A frame runs.
-        void Fluid(string name, int count)
+        // The first active object of that name in the current level; null, with an error, if there is none.
+        static Transform LevelObject(string name)
         {
             Level level = LevelsController.Instance.CurrentLevel;
             Transform target = level == null ? null : level.GetComponentsInChildren<Transform>().FirstOrDefault(t => t.name == name);
 
-            if (target == null)
-            {
-                Error("no active object '" + name + "' in the current level");
-                return;
-            }
+            if (target == null) Error("no active object '" + name + "' in the current level");
+
+            return target;
+        }
+
+        // The physics stand-in: up to count live particles reach the collider of the first active object of that name
+        // in the current level (an item's UnityCollider, else the object's own collider). A frame runs.
+        void Fluid(string name, int count)
+        {
+            Transform target = LevelObject(name);
+
+            if (target == null) return;
 
             var item = target.GetComponent<LevelCollideableItem>();
             Collider2D collider = item != null && item.UnityCollider != null ? item.UnityCollider : target.GetComponent<Collider2D>();
@@ -192,6 +219,43 @@ namespace Example
             }
 
             Console.WriteLine("[fluid] " + FluidController.Instance.Solver.HandContacts(collider, count) + " particles reach " + name);
+            Frame();
+        }
+
+        // The physics stand-in for a hand on a wheel: turns the object about z, a frame for each 90 degrees at most, then
+        // prints where the target of the valve it drives stands on its axis.
+        void Turn(string name, float degrees)
+        {
+            Transform wheel = LevelObject(name);
+
+            if (wheel == null) return;
+
+            for (int steps = Math.Max(1, (int) Math.Ceiling(Math.Abs(degrees) / 90f)), step = 0; step < steps; step++)
+            {
+                wheel.Rotate(0f, 0f, degrees / steps);
+                Frame();
+            }
+
+            var valve = wheel.GetComponentInParent<Valve>();
+
+            if (valve == null || valve.RotationSource != wheel.gameObject) return;
+
+            Vector3 target = valve.MovementTarget.transform.localPosition;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "[valve] {0} at {1:0.00}", valve.MovementTarget.name, valve.UseYAxis ? target.y : target.x));
+        }
+
+        // Drags the level scrollbar to the value (1 the top, 0 the bottom) while it is shown; a frame runs.
+        void Scroll(float value)
+        {
+            UILevelScrollbar scrollbar = UILevelScrollbar.Instance;
+
+            if (!scrollbar.UIScrollbar.interactable)
+            {
+                Error("the level scrollbar is hidden");
+                return;
+            }
+
+            scrollbar.UIScrollbar.value = value;
             Frame();
         }
 

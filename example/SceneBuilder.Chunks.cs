@@ -58,7 +58,9 @@ namespace Example
             chunk = AddChunk(prefabs, "Chunk1", ChunkType.Default, chunks);
             AddInitialTube(chunk, 2f, 4.2f);
             Explosive tnt = AddExplosive(chunk, "Tnt", Explosive.ExplosiveType.Tnt, -1.5f, 1.5f);
-            AddInputTube<InputTube>(chunk, "TntTube", -2f, 4.2f, 10).OnFilledEvent.AddListener(tnt.Explode);
+            InputTube tntTube = AddInputTube<InputTube>(chunk, "TntTube", -2f, 4.2f, 10);
+            tntTube.OnFilledEvent.AddListener(tnt.Explode);
+            tntTube.HideAndDestroyWhenFilled = true;
             AddExplosive(chunk, "WaterBomb", Explosive.ExplosiveType.WaterBomb, 1.2f, 0f);
             AddValve(chunk, -2f, -3.5f);
             AddMotion<LevelItemRotation>(chunk, "Rotor", 1f, -3.2f);

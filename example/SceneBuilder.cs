@@ -93,6 +93,8 @@ namespace Example
             fishEyeRenderer.Material = Mat("Hidden/FishEye");
             fishEyeRenderer.enabled = false;
             fluidRenderer = go.AddComponent<ObiSimpleFluidRenderer>();
+            // The background rides with the camera, lagging by its parallax.
+            Add<SpriteRenderer>(go.transform, "Background").gameObject.AddComponent<LevelBackground>();
             return go;
         }
 
@@ -166,7 +168,6 @@ namespace Example
             Add<RedirectController>(game, "Redirect").RatingPageUrl = "https://example.com/rate";
             Add<LoadingController>(game, "Loading");
             Add<DaysPlayedCounter>(game, "DaysPlayed");
-            Add<SpriteRenderer>(game, "Background").gameObject.AddComponent<LevelBackground>();
 
             var levels = Add<LevelsController>(game, "Levels");
             levels.LevelPrefab = BuildLevelTemplate(prefabs);

@@ -138,22 +138,19 @@ public class MetaJobTests
     }
 
     [Fact]
-    public void J32_GameOversGoOnAtOnceWithoutAdsAndThePromoShowsOncePerRun() => Isolated.Run(nameof(AdsFlowBody));
+    public void J32_GameOversGoOnAtOnceTheSquareFollowsTheSdkAndThePromoShowsOncePerRun() => Isolated.Run(nameof(AdsFlowBody));
 
     static void AdsFlowBody()
     {
         Commands commands = Build();
         List<string> heard = Listen(LevelsController.LevelFailedEN, LevelsController.LevelLoadingStartedEN);
-        string output = commands.Play("wait 14");
-        KetchappAdsController ketchapp = KetchappAdsController.Instance;
-        Assert.Equal((1, true, false), (AdsController.Instance.CurrentGameOverNumber, ketchapp.IsSquareAdLoading, ketchapp.IsSquareAdShowed)); // not due: one is requested
-        output += commands.Play("click OnPlayClick");
+        string output = commands.Play("wait 14\nclick KetchappAdsController.OnSquareAdLoaded ok\nclick OnPlayClick");
         Assert.Equal(new[] { "LevelFailed", "LevelLoadingStarted" }, heard); // no interstitial to wait for
-        output += commands.Play("wait 12.5\nclick OnPlayClick");
-        Assert.Equal(new[] { "LevelFailed", "LevelLoadingStarted", "LevelFailed", "LevelLoadingStarted" }, heard);
-        Assert.Equal((2, false), (AdsController.Instance.CurrentGameOverNumber, ketchapp.IsSquareAdShowed));
-        Assert.Single(output.Split('\n'), line => line.StartsWith("[ads]"));
-        Assert.Contains("[ads] Ketchapp promo shown", output);
+        output += commands.Play("wait 12.5\nclick OnPlayClick\nwait 12.5\nclick OnPlayClick");
+        // The square is requested at game over 1, loaded by the SDK's callback and shown at game over 3.
+        InOrder(output, "[ads] square requested", "> click KetchappAdsController", "[ads] square loaded", "> wait 12.5", "> wait 12.5",
+                "[ads] square shown", "> click OnPlayClick", "[ads] square hidden");
+        Assert.Single(output.Split('\n'), line => line.Contains("promo shown"));
     }
 
     [Fact]

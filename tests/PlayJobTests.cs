@@ -50,6 +50,7 @@ public class PlayJobTests
         VoxelMapDiggingController digging = VoxelMapDiggingController.Instance;
         Assert.True(digging.IsDiggingFXActive && digging.DiggingParticleFx.isPlaying);
         Assert.NotEqual(0f, Camera.main.transform.localPosition.x); // shake
+        Assert.Contains("[audio] Stop DiggingSfx", commands.Play("background\nforeground")); // the app leaves mid-dig
         commands.Play("touch 540 1300\nrelease");
         Assert.False(digging.IsDiggingFXActive);
         Assert.Equal(0f, Camera.main.transform.localPosition.x);
@@ -74,14 +75,13 @@ public class PlayJobTests
         float fluidDepth = level.GetCameraDepthForYPosition(Item<EndTube>("EndTube").transform.position.y);
         Assert.InRange(level.CurrentCameraDepth, fluidDepth - 0.02f, fluidDepth);
 
-        UILevelScrollbar.Instance.Value = 0f; // the bottom
-        commands.Play("wait 2");
+        commands.Play("scroll 0\nwait 2"); // the bottom
         Assert.InRange(level.CurrentCameraDepth, 0.99f, 1f);
         Assert.True(level.Chunks[3].gameObject.activeSelf);
     }
 
     [Fact]
-    public void J12_InputTubeCountsScoresAndFiresItsEvent() => Isolated.Run(nameof(InputTubeBody));
+    public void J12_InputTubeCountsScoresFiresItsEventAndHides() => Isolated.Run(nameof(InputTubeBody));
 
     static void InputTubeBody()
     {
@@ -99,6 +99,8 @@ public class PlayJobTests
         Assert.Equal(1, ScoreController.Instance.CurrentScore);
         Assert.Equal(Explosive.ExplosiveType.Tnt, Assert.Single(exploded).Type); // its OnFilledEvent sets off the TNT
         Assert.Equal(1, MissionsController.Instance.CurrentMission.CurrentAmount);
+        commands.Play("wait 1");
+        Assert.True(tube == null); // it hides and is destroyed
     }
 
     [Fact]
@@ -158,18 +160,11 @@ public class PlayJobTests
     }
 
     [Fact]
-    public void J17_TurningTheValveWheelMovesItsSlider() => Isolated.Run(nameof(ValveBody));
-
-    static void ValveBody()
+    public void J17_TurningTheValveWheelMovesItsSliderOnceTheLevelIsActive()
     {
-        Commands commands = Build();
-        commands.Play("wait 4");
-        Valve valve = Item<Valve>("Valve");
-        Transform slider = valve.MovementTarget.transform;
-        float x = slider.localPosition.x;
-        valve.RotationSource.transform.Rotate(0f, 0f, 30f);
-        commands.Play("wait 0.1");
-        Assert.Equal(x + 30f * valve.MovementRotationFactor, slider.localPosition.x, 3);
+        // 0.005 a degree from 0.5, up to 1.5; a turn during the preview does not count.
+        string output = Isolated.Start("wait 1\nturn Wheel 30\nwait 3\nturn Wheel 30\nturn Wheel 400");
+        InOrder(output, "[valve] Slider at 0.50", "[valve] Slider at 0.65", "[valve] Slider at 1.50");
     }
 
     [Fact]

@@ -89,7 +89,8 @@ public class WindLookJobTests
         Assert.Equal(start, background.position.y, 3);
         commands.Play("wait 2.5"); // the preview sweeps the camera up to the top
         Assert.True(camera.position.y > start + 1f);
-        Assert.Equal(start - (camera.position.y - start) * LevelBackground.Instance.ParallaxVelocity, background.position.y, 3);
+        // It rides with the camera and lags by the parallax.
+        Assert.Equal(-(camera.position.y - start) * LevelBackground.Instance.ParallaxVelocity, camera.InverseTransformPoint(background.position).y, 3);
     }
 
     [Fact]

@@ -60,6 +60,9 @@ namespace UnityEngine.Host
             Lifecycle.RunDestroys();
         }
 
+        // The app goes to the background (true) or comes back (false): scripts hear OnApplicationPause.
+        public static void SetApplicationPaused(bool paused) => Lifecycle.SendApplicationPause(paused);
+
         public static void Run(float seconds, float dt = 1f / 60f)
         {
             int frames = (int)Math.Ceiling(seconds / dt - 1e-3);

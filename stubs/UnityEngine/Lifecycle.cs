@@ -1,4 +1,5 @@
-// Stand-in for Unity's player loop: script messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) and destruction.
+// Stand-in for Unity's player loop: script messages (Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy,
+// OnApplicationPause) and destruction.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -9,7 +10,7 @@ namespace UnityEngine
     {
         internal sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy;
+            public MethodInfo Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause;
         }
 
         private static readonly Dictionary<Type, Messages> s_Messages = new Dictionary<Type, Messages>();
@@ -29,6 +30,7 @@ namespace UnityEngine
                     Awake = Find(type, "Awake"), OnEnable = Find(type, "OnEnable"), Start = Find(type, "Start"),
                     Update = Find(type, "Update"), LateUpdate = Find(type, "LateUpdate"),
                     OnDisable = Find(type, "OnDisable"), OnDestroy = Find(type, "OnDestroy"),
+                    OnApplicationPause = Find(type, "OnApplicationPause", typeof(bool)),
                 };
                 s_Messages[type] = m;
             }
@@ -36,23 +38,23 @@ namespace UnityEngine
         }
 
         // The most derived declaration at any access level; invoking it dispatches virtually.
-        private static MethodInfo Find(Type type, string name)
+        private static MethodInfo Find(Type type, string name, params Type[] parameters)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = type; t != null && t != typeof(Object); t = t.BaseType)
             {
-                var m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+                var m = t.GetMethod(name, flags, null, parameters, null);
                 if (m != null) return m;
             }
             return null;
         }
 
-        internal static void Call(Object target, MethodInfo method)
+        internal static void Call(Object target, MethodInfo method, params object[] args)
         {
             if (method == null) return;
             try
             {
-                method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null);
+                method.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
             catch (Exception e)
             {
@@ -202,6 +204,13 @@ namespace UnityEngine
                 var m = For(c.GetType());
                 Call(c, late ? m.LateUpdate : m.Update);
             }
+        }
+
+        // OnApplicationPause to every live script, in creation order.
+        internal static void SendApplicationPause(bool paused)
+        {
+            foreach (var o in new List<Object>(Object.s_Live.Values))
+                if (o is Component c && c.m_Live && !c.m_Destroyed) Call(c, For(c.GetType()).OnApplicationPause, paused);
         }
 
         internal static void RunDestroys()
