@@ -173,10 +173,6 @@ namespace Example
             levels.LevelPrefab = BuildLevelTemplate(prefabs);
             levels.ChunksPrefabs = BuildChunks(prefabs);
             levels.LoadingScreen = loadingScreen;
-            levels.LevelCompletedReward = 10;
-            levels.LevelCompletedPopupDelay = 1f;
-            levels.FailDelay = 3f;
-            levels.SkipOfferedFromAttempt = 3;
 
             var testing = Add<LevelsTestingController>(game, "LevelsTesting");
             testing.IsGodModeEnabled = options.GodMode;

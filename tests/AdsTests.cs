@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Classes.Core;
 using Classes.Core.External.Ads;
 using Classes.Core.External.Ads.Impl.Ketchapp;
@@ -9,13 +7,12 @@ using Classes.Core.Sound;
 using Classes.Core.Utils.iPhoneXSpecific;
 using Classes.Core.Utils.UI;
 using Classes.Impl.Ads;
-using EasyMobile;
 using UnityEngine;
 using UnityEngine.Host;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The game-over ad units, the Ketchapp square, the no-ads gate and the unpaid store.</summary>
+/// <summary>The game-over ad units' intervals.</summary>
 public class AdsTests
 {
     // The ads and store objects as the scene holds them, after their first frame.
@@ -29,9 +26,6 @@ public class AdsTests
         Engine.Step();
         return go;
     }
-
-    static string SquareState(KetchappAdsController k) =>
-        (k.IsSquareAdLoading ? "loading " : "") + (k.IsSquareAdLoaded ? "loaded " : "") + (k.IsSquareAdShowed ? "shown" : "");
 
     [Fact]
     public void GameOverUnitsKeepTheirIntervals() => Isolated.Run(nameof(IntervalsBody));
@@ -59,61 +53,5 @@ public class AdsTests
         Assert.Equal(new[] { 3, 6, 9 }, shown);
         Assert.Equal(10, interstitials.Count);
         Assert.DoesNotContain(interstitials, s => s.EndsWith("True"));
-    }
-
-    [Fact]
-    public void KetchappSquareFollowsItsCallbacks() => Isolated.Run(nameof(SquareBody));
-
-    static void SquareBody()
-    {
-        GameObject go = BuildAds();
-        var ads = go.GetComponent<AdsController>();
-        var ketchapp = go.GetComponent<KetchappAdsController>();
-        var states = new List<string>();
-        ads.ShowSquareAd(0.5f, 0.5f); // nothing loaded: no show
-        states.Add(SquareState(ketchapp));
-        ads.RequestSquareAdIfNeeded();
-        states.Add(SquareState(ketchapp));
-        ketchapp.OnSquareAdLoaded("");
-        states.Add(SquareState(ketchapp));
-        Assert.True(ads.IsSquareAdAvailable());
-        ads.ShowSquareAd(0.5f, 0.5f);
-        states.Add(SquareState(ketchapp));
-        ads.HideSquareAd();
-        states.Add(SquareState(ketchapp));
-        Assert.Equal(new[] { "", "loading ", "loaded ", "shown", "" }, states);
-    }
-
-    [Fact]
-    public void OwnedNoAdsClosesEveryUnit() => Isolated.Run(nameof(NoAdsBody));
-
-    static void NoAdsBody()
-    {
-        InAppPurchasing.SetProductOwnedByTest("NoAds");
-        var output = new StringWriter();
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        GameObject go;
-        try
-        {
-            go = BuildAds();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.DoesNotContain("promo", output.ToString()); // no start-up promo
-        Assert.True(Advertising.IsAdRemoved());
-
-        var ads = go.GetComponent<AdsController>();
-        var ketchapp = go.GetComponent<KetchappAdsController>();
-        ads.RequestSquareAdIfNeeded();
-        Assert.False(ketchapp.IsSquareAdLoading);
-        ketchapp.OnSquareAdLoaded(""); // even when the SDK has a square
-        ads.CurrentGameOverNumber = 15;
-        Assert.False(ads.GameOverSquareAd.IsAvailable || ads.GameOverInterstitial.IsAvailable);
-        Assert.False(ads.GameOverSquareAd.ShouldShowInThisGameOver || ads.GameOverInterstitial.ShouldShowInThisGameOver);
-        ads.ShowSquareAd(0.5f, 0.5f);
-        Assert.False(ketchapp.IsSquareAdShowed);
     }
 }

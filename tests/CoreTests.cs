@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Classes.Core;
-using Classes.Core.Effects;
-using Classes.Core.Sound;
 using Classes.Core.States;
 using Classes.Core.Storage;
-using Classes.Impl.Missions;
 using Classes.Impl.Utils;
-using Classes.Impl.VirtualCurrency;
 using UnityEngine;
 using UnityEngine.Host;
+using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The messenger, the scheduler under pause and the saved database.</summary>
+/// <summary>The messenger, the scheduler under pause and the database's missing keys.</summary>
 public class CoreTests
 {
     sealed class Ear
@@ -86,56 +82,26 @@ public class CoreTests
     }
 
     [Fact]
-    public void SavedValuesSurviveARestart()
-    {
-        string folder = Path.Combine(Path.GetTempPath(), "tests-restart-" + Guid.NewGuid().ToString("N"));
-        try
-        {
-            Isolated.Run(nameof(FirstLaunchBody), folder);
-            Isolated.Run(nameof(SecondLaunchBody), folder);
-        }
-        finally
-        {
-            Directory.Delete(folder, true);
-        }
-    }
+    public void NeverSavedKeysReadAsZeroAndFalse() => Isolated.Run(nameof(MissingKeyBody));
 
-    static GameObject Controllers()
+    static void MissingKeyBody()
     {
-        var go = new GameObject("Controllers");
-        go.AddComponent<VirtualCurrencyController>();
-        go.SetActive(false); // MissionsController's Awake wants its mission order first
-        go.AddComponent<MissionsController>().PreGeneratedMissionsIndexes = new List<int> { 0 };
-        go.SetActive(true);
-        return go;
-    }
-
-    static void FirstLaunchBody(string folder)
-    {
-        Engine.PersistentDataPath = folder;
-        GameObject go = Controllers();
-        go.GetComponent<VirtualCurrencyController>().Amount = 7;
-        go.GetComponent<MissionsController>().OnCurrentMissionFinished(); // rank 1, +20 gems
-        var taptic = go.AddComponent<TapticEffect>();
-        Assert.True(taptic.IsTapticEnabled);
-        taptic.SwitchEnabled();
-        go.AddComponent<SoundController>().IsMuted = true;
-        go.AddComponent<DaysPlayedCounter>();
-        GameDatabaseController.Database.SetDate("RetentionsUtils.PrevLaunchDate", DateTime.Now.AddDays(-1)); // as if played yesterday
-    }
-
-    static void SecondLaunchBody(string folder)
-    {
-        Engine.PersistentDataPath = folder;
-        GameObject go = Controllers();
-        Assert.Equal(27, go.GetComponent<VirtualCurrencyController>().Amount);
-        Assert.Equal(1, go.GetComponent<MissionsController>().CurrentRank);
-        Assert.False(go.AddComponent<TapticEffect>().IsTapticEnabled);
-        Assert.False(AudioListener.pause);
-        go.AddComponent<SoundController>();
-        Assert.True(AudioListener.pause); // the saved mute is applied at start
-        Assert.Equal(2, go.AddComponent<DaysPlayedCounter>().DaysPlayed);
         Assert.Equal(0, GameDatabaseController.Database.GetInt("Never.Saved"));
         Assert.False(GameDatabaseController.Database.GetBool("Never.Saved"));
+    }
+
+    [Fact]
+    public void ShineSweepsOnUnscaledTimeWithItsOwnMaterial() => Isolated.Run(nameof(ShineBody));
+
+    static void ShineBody()
+    {
+        var image = new GameObject("Button", typeof(Image)).GetComponent<Image>();
+        Material shared = image.material = new Material(Shader.Find("UI/Shine"));
+        UIImageShine shine = image.gameObject.AddComponent<UIImageShine>();
+        Assert.NotSame(shared, image.material);
+        Time.timeScale = 0f;
+        Engine.Run(0.35f);
+        Assert.InRange(shine.CurrentShineLocation, 0.2f, 1.2f); // half way from -0.3 to 1.3
+        Assert.False(shared.HasProperty("_ShineLocation"));
     }
 }

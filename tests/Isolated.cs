@@ -57,16 +57,7 @@ public static class Isolated
 
     static void StartBody(string input, string[] args, StringWriter output)
     {
-        TextWriter console = Console.Out;
-        Console.SetOut(output);
-        try
-        {
-            Example.Program.Run(new[] { "--save", UnityEngine.Host.Engine.PersistentDataPath }.Concat(args).ToArray(), new StringReader(input));
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
+        output.Write(JobScene.Printed(() => Example.Program.Run(new[] { "--save", UnityEngine.Host.Engine.PersistentDataPath }.Concat(args).ToArray(), new StringReader(input))));
     }
 
     // Runs inside the fresh context: the types named here are that context's copies.

@@ -23,15 +23,21 @@ public static class JobScene
     }
 
     /// <summary>Runs the command lines; returns what they printed.</summary>
-    public static string Play(this Commands commands, string lines)
+    public static string Play(this Commands commands, string lines) => Printed(() =>
+    {
+        foreach (string line in lines.Split('\n'))
+            commands.Execute(line);
+    });
+
+    /// <summary>What the action prints.</summary>
+    public static string Printed(Action act)
     {
         TextWriter console = Console.Out;
         var output = new StringWriter();
         Console.SetOut(output);
         try
         {
-            foreach (string line in lines.Split('\n'))
-                commands.Execute(line);
+            act();
         }
         finally
         {

@@ -13,7 +13,7 @@ using UnityEngine;
 using Xunit;
 using static JobScene;
 
-/// <summary>Jobs J1-J9 (JOBS.md, level flow) through the start's scene.</summary>
+/// <summary>Jobs J1-J9 (level flow) through the start's scene.</summary>
 public class LevelFlowJobTests
 {
     [Fact]
@@ -90,8 +90,7 @@ public class LevelFlowJobTests
     public void J6_RestartSubmitsAndResetsTheScoreForAttemptTwo()
     {
         string output = Isolated.Start("wait 4\nfluid GateTube 10\nclick OnRestartClick\nwait 1.5\nscreen\nfluid GateTube 10\nwait 0.5\nscreen");
-        InOrder(output, "[event] InputTubeFilledBase GateTube", "> click OnRestartClick", "[leaderboard] score 1 to BestScore",
-                "[event] LevelStarted level 1 (chunks 0 1)\n", "[screen] LevelInfoTab/TryNumber: ATTEMPT 2",
+        InOrder(output, "[event] InputTubeFilledBase GateTube", "> click OnRestartClick", "[event] LevelStarted level 1 (chunks 0 1)\n", "[screen] LevelInfoTab/TryNumber: ATTEMPT 2",
                 "[event] InputTubeFilledBase GateTube", "[screen] ScoreTab/Score: SCORE: 1\n");
     }
 

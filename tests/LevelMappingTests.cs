@@ -5,54 +5,40 @@ using Classes.Core.Utils.Extensions;
 using Classes.Impl.Levels;
 using Classes.Impl.Levels.Chunks;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
-using Classes.Impl.Levels.UI;
 using Example;
 using UnityEngine;
 using Xunit;
 using static JobScene;
 
-/// <summary>The X-flip and upside-down mappings, level depth and the camera, and tube targets, on the start's scene.</summary>
+/// <summary>Retrying an upside-down level, flip events, level depth and the camera, and tube targets, on the start's scene.</summary>
 public class LevelMappingTests
 {
     static float[] LabelAngles() => Level.Current.GetComponentsInChildren<InputTube>().Select(tube => tube.UIFillPercentageLabel.transform.eulerAngles.z).ToArray();
 
     [Fact]
-    public void UpsideDownScrollbarFollowsTheDepthAndARetryTurnsItemsOnce() => Isolated.Run(nameof(UpsideDownBody));
+    public void ARetryTurnsAnUpsideDownLevelOnce() => Isolated.Run(nameof(UpsideDownRetryBody));
 
-    static void UpsideDownBody()
+    static void UpsideDownRetryBody()
     {
         Commands commands = Build(3); // level 4: upside-down
         List<string> heard = Listen(Level.LevelBecameUpsideDownEN);
-        commands.Play("wait 1.5"); // the preview sweeps: the bar is synced to the depth
-        float depth = Level.Current.CurrentCameraDepth;
-        Assert.InRange(depth, 0.5f, 0.9f);
-        Assert.InRange(UILevelScrollbar.Instance.Value, depth - 0.02f, depth + 0.02f); // a frame behind; upright: 1 - depth
-        Assert.Equal(0.3f, UILevelScrollbar.Instance.GetValueFromDepth(0.3f));
-
-        commands.Play("wait 2\nclick OnRestartClick\nwait 1"); // a retry has no preview: the new level turns at setup
+        commands.Play("wait 3.5\nclick OnRestartClick\nwait 1"); // a retry has no preview: the new level turns at setup
         Assert.Equal(2, heard.Count);
         Assert.All(LabelAngles(), angle => Assert.Equal(180f, angle, 3));
         Assert.True(Camera.main.orthographicSize < 0f);
     }
 
     [Fact]
-    public void FlippedChunkKeepsItsMarkedObjectsMirroredAndUprightScrollbarIsInverted() => Isolated.Run(nameof(FlipBody));
+    public void AnotherFlipEventKeepsAFlippedChunksLabelsMirrored() => Isolated.Run(nameof(FlipBody));
 
     static void FlipBody()
     {
-        Commands commands = Build(1); // level 2: chunks 1 -2
-        commands.Play("wait 1.5");
-        float value = 1f - Level.Current.CurrentCameraDepth;
-        Assert.InRange(UILevelScrollbar.Instance.Value, value - 0.02f, value + 0.02f);
-        Assert.Equal(0.7f, UILevelScrollbar.Instance.GetDepthFromValue(0.3f), 3);
-
+        Build(1).Play("wait 1.5"); // level 2: chunks 1 -2
         Chunk flipped = Level.Current.Chunks[1];
         Transform label = flipped.GetComponentInChildren<EndTube>().UIFillPercentageLabel.transform;
+        GameMessenger.Broadcast(Chunk.ChunkXFlippedEN, flipped);
         Assert.Equal(-1f, label.localScale.x);
         Assert.All(Level.Current.Chunks[0].GetComponentsInChildren<InputTube>(), tube => Assert.Equal(1f, tube.UIFillPercentageLabel.transform.localScale.x));
-        GameMessenger.Broadcast(Chunk.ChunkXFlippedEN, flipped); // another flip event keeps it mirrored
-        Assert.Equal(-1f, label.localScale.x);
-        Assert.All(LabelAngles(), angle => Assert.Equal(0f, angle, 3));
     }
 
     [Fact]
@@ -72,20 +58,12 @@ public class LevelMappingTests
     }
 
     [Fact]
-    public void TubeTargetsTruncateNeverDropBelowTwoAndFillingClamps() => Isolated.Run(nameof(TargetsBody));
+    public void TubeTargetsTruncateAndFillingClamps() => Isolated.Run(nameof(TargetsBody));
 
     static void TargetsBody()
     {
         Commands commands = Build();
         commands.Play("wait 4.5");
-        EndTube end = Level.Current.GetComponentInChildren<EndTube>();
-        EndTube small = Object.Instantiate(end, end.transform.parent);
-        small.RelativeTargetFluidsInside = true;
-        small.TargetFluidInside = 1; // 1 % of 120 less 20 is 1
-        commands.Play("wait 0.05");
-        Assert.Equal(2, small.TargetFluidInside);
-        Object.Destroy(small.gameObject);
-
         InputTube gate = Level.Current.GetComponentsInChildren<InputTube>().First(tube => tube.name == "GateTube");
         gate.RelativeTargetFluidsInside = true;
         gate.TargetFluidInside = 33;

@@ -1,20 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Classes.Core.Effects;
 using Classes.Core.External.Ads;
-using Classes.Core.External.Ads.Impl.Ketchapp;
 using Classes.Core.Storage;
 using Classes.Impl.Levels;
 using Classes.Impl.Levels.UpsideDown;
 using Classes.Impl.Loading;
 using Classes.Impl.Missions;
 using Classes.Impl.Utils;
-using Classes.Impl.Voxels.Core;
 using Classes.Impl.VirtualCurrency;
 using Example;
-using Obi;
 using UnityEngine;
 using UnityEngine.Host;
 using UnityEngine.UI;
@@ -27,25 +23,9 @@ public class HeldLoading : LoadingComponent
     public void Finish() => OnLoadingFinished();
 }
 
-/// <summary>Jobs J25-J36 (JOBS.md, meta) through the start's scene.</summary>
+/// <summary>Jobs J25-J36 (meta) through the start's scene.</summary>
 public class MetaJobTests
 {
-    static string Out(Action act)
-    {
-        TextWriter console = Console.Out;
-        var output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            act();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     static T Effect<T>() where T : GameEffect => GameEffectsBase.GetEffectInstanceInInstance<T>();
 
     [Fact]
@@ -178,9 +158,9 @@ public class MetaJobTests
         Assert.Equal(x, camera.position.x, 3);
 
         TapticEffect taptic = Effect<TapticEffect>();
-        Assert.Equal("[haptics] vibrate\n", Out(() => taptic.TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactHeavy, true)));
+        Assert.Equal("[haptics] vibrate\n", Printed(() => taptic.TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactHeavy, true)));
         taptic.SwitchEnabled();
-        Assert.Equal("", Out(() => taptic.TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactHeavy, true)));
+        Assert.Equal("", Printed(() => taptic.TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactHeavy, true)));
 
         BlinkEffect blink = Effect<BlinkEffect>();
         blink.Play(new BlinkEffect.BlinkInfo { Color = new Color(1f, 1f, 1f, 0.5f) });
@@ -249,51 +229,6 @@ public class MetaJobTests
         new GameObject("Launch2").AddComponent<DaysPlayedCounter>();
         new GameObject("Launch3").AddComponent<DaysPlayedCounter>(); // the same day
         Assert.Equal(2, DaysPlayedCounter.Instance.DaysPlayed);
-    }
-
-    [Fact]
-    public void J35_MeshUtilitiesShineAndFeaturePoints() => Isolated.Run(nameof(MeshUtilitiesBody));
-
-    static void MeshUtilitiesBody()
-    {
-        // An outline P0-P1-P2 plus a separate edge P3-P4 on the outline plane (z 0); the other corners lie behind it.
-        var mesh = new Mesh
-        {
-            vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 0, 1), new Vector3(1, 0, 1), new Vector3(3, 0, 0), new Vector3(4, 0, 0) },
-            triangles = new[] { 0, 1, 3, 1, 2, 4, 5, 6, 3 }
-        };
-        var target = new GameObject("Wall", typeof(MeshFilter), typeof(EdgeCollider2D));
-        target.GetComponent<MeshFilter>().sharedMesh = mesh;
-        EdgeCollider2DGeneratorFromMeshRenderer.CreateEdgeColliders2DForGameObject(target);
-        Engine.Step();
-        EdgeCollider2D[] edges = target.GetComponents<EdgeCollider2D>();
-        Assert.Equal(new[] { "(0.00, 0.00) (1.00, 0.00) (1.00, 1.00)", "(3.00, 0.00) (4.00, 0.00)" }, edges.Select(e => string.Join(" ", e.points)));
-        Assert.Equal(edges, target.GetComponents<ObiCollider2D>().Select(o => o.SourceCollider));
-
-        var holder = new GameObject("Holder");
-        holder.SetActive(false);
-        MeshFilter empty = new GameObject("Empty").AddComponent<MeshFilter>(), full = new GameObject("Full").AddComponent<MeshFilter>();
-        Mesh own = full.sharedMesh = new Mesh();
-        var serialization = holder.AddComponent<MeshSerialization>();
-        serialization.RestoreTargets = new List<MeshFilter> { empty, full };
-        serialization.SerializeMeshData(mesh);
-        holder.SetActive(true); // Awake restores
-        Assert.Equal(mesh.vertices, empty.sharedMesh.vertices);
-        Assert.Same(own, full.sharedMesh);
-
-        var image = new GameObject("Button", typeof(Image)).GetComponent<Image>();
-        Material shared = image.material = new Material(Shader.Find("UI/Shine"));
-        UIImageShine shine = image.gameObject.AddComponent<UIImageShine>();
-        Assert.NotSame(shared, image.material);
-        Time.timeScale = 0f; // the sweep runs on unscaled time
-        Engine.Run(0.35f);
-        Assert.InRange(shine.CurrentShineLocation, 0.2f, 1.2f); // half way from -0.3 to 1.3
-        Assert.False(shared.HasProperty("_ShineLocation"));
-
-        FeaturePoint point(float x, bool exists) => new FeaturePoint { position = new Vector2(x, x), exists = exists };
-        FeaturePoint average = FeaturePoint.Average(point(0f, true), point(2f, true), point(9f, false));
-        Assert.Equal((true, new Vector2(1f, 1f)), (average.exists, average.position));
-        Assert.False(FeaturePoint.Average(point(1f, false), point(2f, false), point(3f, false), point(4f, false)).exists);
     }
 
     [Fact]

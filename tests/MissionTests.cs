@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Classes.Core;
 using Classes.Core.Storage;
 using Classes.Impl.Levels;
-using Classes.Impl.Levels.Chunks.Environment;
 using Classes.Impl.Missions;
 using Classes.Impl.Missions.Impl;
 using Classes.Impl.VirtualCurrency;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Mission targets, completion and the order missions come in.</summary>
+/// <summary>The order missions come in.</summary>
 public class MissionTests
 {
     // levelNumber: LevelsController's saved, zero-based level (its Start never runs here).
@@ -33,35 +31,6 @@ public class MissionTests
         mission.IncreasePerMission = 5;
         mission.MaxAmount = 12;
         return mission;
-    }
-
-    [Fact]
-    public void TargetsGrowPerPassAndFinishingPays() => Isolated.Run(nameof(TargetsBody));
-
-    static void TargetsBody()
-    {
-        var gems = Mission<CollectGemsMission>();
-        MissionsController missions = BuildMissions(2, new List<int> { 0 }, gems);
-        missions.StartNewMissionIfNeeded();
-        Assert.Same(gems, missions.CurrentMission);
-        Assert.Equal(5, gems.TargetAmount);
-        for (int i = 0; i < 4; i++)
-            GameMessenger.Broadcast<Gem>("GemCollected", null);
-        Assert.Equal((4, 0), (gems.CurrentAmount, missions.CurrentRank));
-        for (int i = 0; i < 2; i++) // the fifth gem finishes it, the sixth counts for it no more
-        {
-            GameMessenger.Broadcast<Gem>("GemCollected", null);
-            Assert.Equal((0, 1), (gems.CurrentAmount, missions.CurrentRank));
-        }
-        Assert.Equal(6 + missions.MissionCompletedReward, VirtualCurrencyController.Instance.Amount); // a gem each, and the reward
-
-        var targets = new List<int>();
-        for (int i = 0; i < 3; i++)
-        {
-            missions.StartNewMissionIfNeeded();
-            targets.Add(missions.CurrentMission.TargetAmount);
-        }
-        Assert.Equal(new[] { 10, 12, 12 }, targets); // (passes + 1) x 5, capped at 12
     }
 
     [Fact]

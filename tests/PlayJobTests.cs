@@ -4,7 +4,6 @@ using Classes.Core;
 using Classes.Impl.Levels;
 using Classes.Impl.Levels.Chunks.Environment;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
-using Classes.Impl.Levels.UI;
 using Classes.Impl.Missions;
 using Classes.Impl.Voxels;
 using Classes.Impl.Voxels.Core;
@@ -14,7 +13,7 @@ using UnityEngine.Host;
 using Xunit;
 using static JobScene;
 
-/// <summary>Jobs J10-J18 (JOBS.md, play) through the start's scene.</summary>
+/// <summary>Jobs J10-J18 (play) through the start's scene.</summary>
 public class PlayJobTests
 {
     static T Item<T>(string name) where T : Component =>

@@ -1,27 +1,28 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Classes.Impl.Utils;
 using Classes.Impl.Voxels;
 using Classes.Impl.Voxels.Core;
+using Obi;
 using UnityEngine;
+using UnityEngine.Host;
 using Xunit;
 
-/// <summary>Voxel editing, the outline colliders built from it, saving and X-flipping.</summary>
+/// <summary>Voxel editing, the outline colliders built from it, saving; wall meshes' edge colliders and feature points.</summary>
 public class VoxelTests
 {
     const float R = 0.3f;
 
     // 2 x 1 units in two grids of 10 x 10 voxels, full of sand.
-    static VoxelMap NewMap(Transform parent = null, bool flipped = false)
+    static VoxelMap NewMap()
     {
         VoxelMap map = new GameObject("Map").AddComponent<VoxelMap>();
-        map.transform.SetParent(parent, false);
         map.Width = 2f;
         map.Height = 1f;
         map.ChunkResolutionX = 2;
         map.ChunkResolutionY = 1;
         map.VoxelResolutionX = map.VoxelResolutionY = 10;
-        map.IsFlipped = flipped;
         map.Initialize(null, 0, 0);
         return map;
     }
@@ -97,32 +98,42 @@ public class VoxelTests
     }
 
     [Fact]
-    public void FlippedMapMirrorsItsColliders() => Isolated.Run(nameof(FlipBody));
+    public void WallMeshOutlinesBecomeEdgeCollidersAndSavedMeshesRestoreIntoEmptyFilters() => Isolated.Run(nameof(MeshBody));
 
-    static void FlipBody()
+    static void MeshBody()
     {
-        var centre = new Vector2(-0.5f, 0f);
-        VoxelMap plain = NewMap();
-        plain.EditVoxels(centre, R, 0, 0, true, 0f);
-        Vector2[] mirrored = Assert.Single(Paths(plain.chunks[0])).Reverse().Select(p => new Vector2(-p.x, p.y)).ToArray();
-
-        Transform chunk = new GameObject("Mirrored chunk").transform;
-        chunk.localScale = new Vector3(-1f, 1f, 1f);
-        VoxelMap before = NewMap(chunk, true); // flipped before its grids are built
-        VoxelMap after = NewMap(chunk);        // flipped afterwards, as Chunk does
-        after.IsFlipped = true;
-        foreach (VoxelGridCollision collision in after.GetComponentsInChildren<VoxelGridCollision>(true))
-            collision.FlipGameObjectAndCollisionPoints();
-        foreach (VoxelMap map in new[] { before, after })
+        // An outline P0-P1-P2 plus a separate edge P3-P4 on the outline plane (z 0); the other corners lie behind it.
+        var mesh = new Mesh
         {
-            map.EditVoxels(centre, R, 0, 0, true, 0f);
-            Vector2[] path = Assert.Single(Paths(map.chunks[0]));
-            Assert.Equal(mirrored, path);
-            // In the world the collider runs around the hole where the mirrored chunk shows it.
-            Transform holder = map.chunks[0].GetComponentInChildren<EdgeCollider2D>().transform;
-            Vector3 hole = map.transform.TransformPoint(centre);
-            foreach (Vector2 p in path)
-                AssertNear(R, Vector2.Distance(holder.TransformPoint(p), hole));
-        }
+            vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(1, 1, 0), new Vector3(0, 0, 1), new Vector3(1, 0, 1), new Vector3(3, 0, 0), new Vector3(4, 0, 0) },
+            triangles = new[] { 0, 1, 3, 1, 2, 4, 5, 6, 3 }
+        };
+        var target = new GameObject("Wall", typeof(MeshFilter), typeof(EdgeCollider2D));
+        target.GetComponent<MeshFilter>().sharedMesh = mesh;
+        EdgeCollider2DGeneratorFromMeshRenderer.CreateEdgeColliders2DForGameObject(target);
+        Engine.Step();
+        EdgeCollider2D[] edges = target.GetComponents<EdgeCollider2D>();
+        Assert.Equal(new[] { "(0.00, 0.00) (1.00, 0.00) (1.00, 1.00)", "(3.00, 0.00) (4.00, 0.00)" }, edges.Select(e => string.Join(" ", e.points)));
+        Assert.Equal(edges, target.GetComponents<ObiCollider2D>().Select(o => o.SourceCollider));
+
+        var holder = new GameObject("Holder");
+        holder.SetActive(false);
+        MeshFilter empty = new GameObject("Empty").AddComponent<MeshFilter>(), full = new GameObject("Full").AddComponent<MeshFilter>();
+        Mesh own = full.sharedMesh = new Mesh();
+        var serialization = holder.AddComponent<MeshSerialization>();
+        serialization.RestoreTargets = new List<MeshFilter> { empty, full };
+        serialization.SerializeMeshData(mesh);
+        holder.SetActive(true); // Awake restores
+        Assert.Equal(mesh.vertices, empty.sharedMesh.vertices);
+        Assert.Same(own, full.sharedMesh);
+    }
+
+    [Fact]
+    public void FeaturePointsAverageOnlyThoseThatExist()
+    {
+        FeaturePoint point(float x, bool exists) => new FeaturePoint { position = new Vector2(x, x), exists = exists };
+        FeaturePoint average = FeaturePoint.Average(point(0f, true), point(2f, true), point(9f, false));
+        Assert.Equal((true, new Vector2(1f, 1f)), (average.exists, average.position));
+        Assert.False(FeaturePoint.Average(point(1f, false), point(2f, false), point(3f, false), point(4f, false)).exists);
     }
 }

@@ -12,7 +12,7 @@ using UnityEngine;
 using Xunit;
 using static JobScene;
 
-/// <summary>Jobs J19-J24 (JOBS.md, play): wind, fluid look, skins, background and music through the start's scene.</summary>
+/// <summary>Jobs J19-J24 (play): wind, fluid look, skins, background and music through the start's scene.</summary>
 public class WindLookJobTests
 {
     [Fact]

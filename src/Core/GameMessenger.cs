@@ -37,11 +37,6 @@ namespace Classes.Core
 			Remove(eventType, handler);
 		}
 
-		public static void RemoveEventListener<T, U>(string eventType, Action<T, U> handler)
-		{
-			Remove(eventType, handler);
-		}
-
 		public static void Broadcast(string eventType)
 		{
 			foreach (Delegate d in Snapshot(eventType))

@@ -13,16 +13,8 @@ namespace DG.Tweening
     public enum Ease
     {
         Unset, Linear,
-        InSine, OutSine, InOutSine,
-        InQuad, OutQuad, InOutQuad,
-        InCubic, OutCubic, InOutCubic,
-        InQuart, OutQuart, InOutQuart,
-        InQuint, OutQuint, InOutQuint,
-        InExpo, OutExpo, InOutExpo,
-        InCirc, OutCirc, InOutCirc,
-        InElastic, OutElastic, InOutElastic,
-        InBack, OutBack, InOutBack,
-        InBounce, OutBounce, InOutBounce
+        OutQuad = 6,
+        InBack = 26, OutBack, InOutBack
     }
 
     public enum LoopType
@@ -36,9 +28,7 @@ namespace DG.Tweening
     public enum RotateMode
     {
         /// <summary>Each axis turns the short way (at most 180 degrees).</summary>
-        Fast,
-        /// <summary>Each axis turns by the full difference, beyond 360 degrees too.</summary>
-        FastBeyond360
+        Fast
     }
 
     public static class DOTween

@@ -120,65 +120,23 @@ namespace DG.Tweening
                 return Math.Max(0, Math.Min(1, t));
             }
 
-            int index = (ease == Ease.Unset ? (int)Ease.OutQuad : (int)ease) - (int)Ease.InSine;
-            int family = index / 3;
-            switch (index % 3)
+            switch (ease)
             {
-                case 0:
-                    return In(family, t);
-                case 1:
-                    return 1 - In(family, 1 - t);
-                default:
-                    return t < 0.5f ? In(family, 2 * t) / 2 : 1 - In(family, 2 - 2 * t) / 2;
+                case Ease.InBack:
+                    return In(t);
+                case Ease.OutBack:
+                    return 1 - In(1 - t);
+                case Ease.InOutBack:
+                    return t < 0.5f ? In(2 * t) / 2 : 1 - In(2 - 2 * t) / 2;
+                default: // Unset and OutQuad
+                    return 1 - (float)Math.Pow(1 - t, 2);
             }
         }
 
-        private static float In(int family, float t)
+        // Back, overshoot 1.70158
+        private static float In(float t)
         {
-            switch (family)
-            {
-                case 0: // Sine
-                    return 1 - (float)Math.Cos(t * Math.PI / 2);
-                case 1: // Quad
-                case 2: // Cubic
-                case 3: // Quart
-                case 4: // Quint
-                    return (float)Math.Pow(t, family + 1);
-                case 5: // Expo
-                    return t <= 0 ? 0 : (float)Math.Pow(2, 10 * t - 10);
-                case 6: // Circ
-                    return 1 - (float)Math.Sqrt(Math.Max(0, 1 - t * t));
-                case 7: // Elastic
-                    return t <= 0 ? 0 : t >= 1 ? 1 : -(float)(Math.Pow(2, 10 * t - 10) * Math.Sin((10 * t - 10.75) * 2 * Math.PI / 3));
-                case 8: // Back, overshoot 1.70158
-                    return t * t * (2.70158f * t - 1.70158f);
-                default: // Bounce
-                    return 1 - BounceOut(1 - t);
-            }
-        }
-
-        private static float BounceOut(float t)
-        {
-            const float n = 7.5625f, d = 2.75f;
-            if (t < 1 / d)
-            {
-                return n * t * t;
-            }
-
-            if (t < 2 / d)
-            {
-                t -= 1.5f / d;
-                return n * t * t + 0.75f;
-            }
-
-            if (t < 2.5f / d)
-            {
-                t -= 2.25f / d;
-                return n * t * t + 0.9375f;
-            }
-
-            t -= 2.625f / d;
-            return n * t * t + 0.984375f;
+            return t * t * (2.70158f * t - 1.70158f);
         }
     }
 

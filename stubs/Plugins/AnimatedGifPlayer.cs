@@ -1,4 +1,5 @@
-// Stand-in for OldMoatGames' AnimatedGifPlayer: there is nothing to decode, so the picture is ready at once.
+// Stand-in for OldMoatGames' AnimatedGifPlayer: there is nothing to decode or play; OnReady, which the loading UI only
+// unsubscribes from, is never raised.
 using System;
 using UnityEngine;
 
@@ -6,19 +7,6 @@ namespace OldMoatGames
 {
     public class AnimatedGifPlayer : MonoBehaviour
     {
-        /// <summary>Raised once, on the first frame the player is enabled.</summary>
         public event Action OnReady;
-
-        [NonSerialized]
-        private bool isReady;
-
-        private void Update()
-        {
-            if (!isReady)
-            {
-                isReady = true;
-                OnReady?.Invoke();
-            }
-        }
     }
 }

@@ -6,13 +6,8 @@ public class iOSHapticFeedback : MonoBehaviour
     public enum iOSFeedbackType
     {
         SelectionChange,
-        ImpactLight,
         ImpactMedium,
-        ImpactHeavy,
-        Success,
-        Warning,
-        Failure,
-        None
+        ImpactHeavy
     }
 
     private static iOSHapticFeedback instance;

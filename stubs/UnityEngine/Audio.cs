@@ -13,41 +13,27 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        private bool m_Playing, m_Paused;
+        private bool m_Playing;
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public float time { get; set; }
-        public bool isPlaying => m_Playing && !m_Paused;
+        public bool isPlaying => m_Playing;
 
         public void Play()
         {
             Print("Play " + ClipName(clip) + " on " + name);
             m_Playing = clip != null;
-            m_Paused = false;
             time = 0f;
         }
 
         public void Stop()
         {
             Print("Stop " + name);
-            m_Playing = m_Paused = false;
+            m_Playing = false;
             time = 0f;
-        }
-
-        public void Pause()
-        {
-            Print("Pause " + name);
-            m_Paused = m_Playing;
-        }
-
-        public void UnPause()
-        {
-            Print("UnPause " + name);
-            m_Paused = false;
         }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Print("PlayOneShot " + ClipName(clip) + " on " + name);

@@ -9,7 +9,6 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(Format(message));
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + Format(message));
         public static void LogError(object message) => Console.WriteLine("Error: " + Format(message));
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(CultureInfo.InvariantCulture, format, args));
 
         // The exception and the top of its stack.
         public static void LogException(Exception exception)

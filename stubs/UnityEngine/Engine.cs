@@ -15,10 +15,10 @@ namespace UnityEngine.Host
         // Raised first by Reset: stand-ins clear their static state.
         public static event Action Resetting;
 
-        public static int ScreenWidth { get; set; } = 1080;
-        public static int ScreenHeight { get; set; } = 1920;
+        public static int ScreenWidth { get; } = 1080;
+        public static int ScreenHeight { get; } = 1920;
         public static bool GyroscopeSupported { get; set; }
-        public static Quaternion GyroscopeAttitude { get; set; } = Quaternion.identity;
+        public static Quaternion GyroscopeAttitude { get; } = Quaternion.identity;
 
         // What Application.persistentDataPath returns; the folder is created on demand.
         public static string PersistentDataPath
@@ -34,7 +34,7 @@ namespace UnityEngine.Host
 
         public static void SetKey(KeyCode key, bool down) => Input.SetKey(key, down);
 
-        // Destroys every object now and puts Time, Input, Screen, the gyroscope and Random back to their start.
+        // Destroys every object now and puts Time, Input, the gyroscope and Random back to their start.
         public static void Reset()
         {
             Resetting?.Invoke();
@@ -43,9 +43,6 @@ namespace UnityEngine.Host
             Input.Reset();
             AudioListener.Reset();
             GyroscopeSupported = false;
-            GyroscopeAttitude = Quaternion.identity;
-            ScreenWidth = 1080;
-            ScreenHeight = 1920;
             Random.InitState(0);
         }
 
@@ -53,7 +50,6 @@ namespace UnityEngine.Host
         public static void Step(float dt = 1f / 60f)
         {
             Time.Advance(dt);
-            Input.NewFrame();
             Lifecycle.RunStarts();
             Lifecycle.RunUpdates(false);
             Lifecycle.RunUpdates(true);

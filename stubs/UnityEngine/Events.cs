@@ -13,8 +13,6 @@ namespace UnityEngine.Events
         // Listeners in the order they were added.
         internal readonly List<Delegate> m_Calls = new List<Delegate>();
 
-        public void RemoveAllListeners() => m_Calls.Clear();
-
         // For Instantiate: listeners on an Object are the persistent ones a scene file holds; those on an Object inside the
         // copied hierarchy are bound to its copy, the others stay. Listeners on anything else are runtime-only and not copied.
         internal UnityEventBase CloneFor(Dictionary<Object, Object> map)
@@ -33,7 +31,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_Calls.Remove(call);
 
         public void Invoke()
         {
@@ -44,7 +41,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => m_Calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_Calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's GameObject: components, activity (SetActive cascades to children), tag, layer, Find.
+// Stand-in for Unity's GameObject: components, activity (SetActive cascades to children), tag.
 using System;
 using System.Collections.Generic;
 
@@ -9,8 +9,6 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_ActiveSelf = true;
         private Transform m_Transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
@@ -27,7 +25,6 @@ namespace UnityEngine
         public Transform transform => m_Transform;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf => m_ActiveSelf;
 
         public bool activeInHierarchy
@@ -55,14 +52,6 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return ReplaceTransform(type);
-            if (type.IsDefined(typeof(DisallowMultipleComponent), true) && GetComponent(type) != null)
-            {
-                Debug.LogError("Can't add component '" + type.Name + "' to " + name + " because it already has one.");
-                return null;
-            }
-            foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var required in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (required != null && GetComponent(required) == null) AddComponent(required);
             var c = Lifecycle.Create(type, this);
             if (Serializer.IsUserType(type)) Serializer.Fill(c);
             Lifecycle.Refresh(c);
@@ -101,8 +90,6 @@ namespace UnityEngine
                 if (c is T t) return t;
             return default;
         }
-
-        public Component GetComponent(Type type) => m_Components.Find(type.IsInstanceOfType);
 
         public T[] GetComponents<T>()
         {
@@ -154,37 +141,6 @@ namespace UnityEngine
             foreach (var child in go.m_Transform.m_Children)
                 if (CollectChildren(child.m_GameObject, includeInactive, into, firstOnly)) return true;
             return false;
-        }
-
-        // An active object by name, or by path ("a/b" ends with a/b, "/a/b" from a root).
-        public static GameObject Find(string name)
-        {
-            var segments = name.Trim('/').Split('/');
-            foreach (var root in Transform.s_Roots.ToArray())
-            {
-                var found = Find(root, segments, name.StartsWith("/"));
-                if (found != null) return found;
-            }
-            return null;
-        }
-
-        private static GameObject Find(Transform t, string[] segments, bool absolute)
-        {
-            if (!t.m_GameObject.m_ActiveSelf) return null;
-            if (MatchesPath(t, segments, absolute)) return t.m_GameObject;
-            foreach (var child in t.m_Children)
-            {
-                var found = Find(child, segments, absolute);
-                if (found != null) return found;
-            }
-            return null;
-        }
-
-        private static bool MatchesPath(Transform t, string[] segments, bool absolute)
-        {
-            for (int i = segments.Length - 1; i >= 0; i--, t = t.m_Parent)
-                if (t is null || t.m_GameObject.name != segments[i]) return false;
-            return !absolute || t is null;
         }
     }
 }

@@ -6,43 +6,26 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276,
+        A = 97, D = 100,
     }
 
     public class Input
     {
         private static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>();
-        private static readonly HashSet<KeyCode> s_DownThisFrame = new HashSet<KeyCode>();
 
         public static Gyroscope gyro { get; } = new Gyroscope();
 
         public static bool GetKey(KeyCode key) => s_Held.Contains(key);
 
-        // True during the frame after the key went down.
-        public static bool GetKeyDown(KeyCode key) => s_DownThisFrame.Contains(key);
-
         internal static void SetKey(KeyCode key, bool down)
         {
             if (!down) s_Held.Remove(key);
-            else if (s_Held.Add(key)) s_Pressed.Add(key);
-        }
-
-        internal static void NewFrame()
-        {
-            s_DownThisFrame.Clear();
-            s_DownThisFrame.UnionWith(s_Pressed);
-            s_Pressed.Clear();
+            else s_Held.Add(key);
         }
 
         internal static void Reset()
         {
             s_Held.Clear();
-            s_Pressed.Clear();
-            s_DownThisFrame.Clear();
             gyro.m_Enabled = false;
         }
     }

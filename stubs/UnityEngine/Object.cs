@@ -51,11 +51,6 @@ namespace UnityEngine
             if (obj) Lifecycle.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-            // One scene only: nothing is unloaded, so there is nothing to keep.
-        }
-
         public static T Instantiate<T>(T original) where T : Object => (T)Serializer.Clone(original, null, false);
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Serializer.Clone(original, parent, true);

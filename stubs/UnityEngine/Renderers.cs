@@ -6,9 +6,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material m_Material;
-        private bool m_Instanced;
-
-        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -16,26 +13,6 @@ namespace UnityEngine
             set
             {
                 m_Material = value;
-                m_Instanced = false;
-            }
-        }
-
-        // The first read makes this renderer its own copy of the shared material, as Unity does.
-        public Material material
-        {
-            get
-            {
-                if (!m_Instanced && m_Material)
-                {
-                    m_Material = new Material(m_Material) { name = m_Material.name + " (Instance)" };
-                    m_Instanced = true;
-                }
-                return m_Material;
-            }
-            set
-            {
-                m_Material = value;
-                m_Instanced = true;
             }
         }
     }
@@ -43,7 +20,6 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Color color { get; set; } = Color.white;
-        public Sprite sprite { get; set; }
     }
 
     public sealed class MeshRenderer : Renderer
@@ -63,31 +39,11 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
-        public Vector3 GetPosition(int index) => m_Positions[index];
     }
 
     public sealed class MeshFilter : Component
     {
-        private bool m_Instanced;
-
         public Mesh sharedMesh { get; set; }
-
-        // The first read makes this filter its own copy of the shared mesh (or a new mesh when there is none).
-        public Mesh mesh
-        {
-            get
-            {
-                if (!sharedMesh) sharedMesh = new Mesh();
-                else if (!m_Instanced) sharedMesh = sharedMesh.Copy();
-                m_Instanced = true;
-                return sharedMesh;
-            }
-            set
-            {
-                sharedMesh = value;
-                m_Instanced = true;
-            }
-        }
     }
 
     // Arrays are copied in and out, as in Unity; bounds follow the vertices.
@@ -118,8 +74,6 @@ namespace UnityEngine
         }
 
         public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = (Vector2[])(value ?? new Vector2[0]).Clone(); }
-        public Vector3[] normals { get => (Vector3[])m_Normals.Clone(); set => m_Normals = (Vector3[])(value ?? new Vector3[0]).Clone(); }
-        public int vertexCount => m_Vertices.Length;
         public Bounds bounds { get; set; }
 
         public void Clear()
@@ -162,11 +116,6 @@ namespace UnityEngine
             for (int i = 0; i < normals.Length; i++) normals[i] = normals[i].normalized;
             m_Normals = normals;
         }
-
-        internal Mesh Copy() => new Mesh
-        {
-            name = name + " Instance", m_Vertices = m_Vertices, m_Normals = m_Normals, m_Uv = m_Uv, m_Triangles = m_Triangles, bounds = bounds,
-        };
     }
 
     public enum ParticleSystemStopBehavior

@@ -1,4 +1,4 @@
-// Stand-in for Unity's rendering assets and calls (Material, Shader, textures, Sprite, Graphics, Gizmos): state only, nothing is drawn.
+// Stand-in for Unity's rendering assets and calls (Material, Shader, textures, Graphics, Gizmos): state only, nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,18 +36,11 @@ namespace UnityEngine
 
         public Shader shader { get; set; }
 
-        public Color color
-        {
-            get => m_Colors.TryGetValue("_Color", out var c) ? c : Color.white;
-            set => SetColor("_Color", value);
-        }
-
         public void SetFloat(string name, float value) => m_Floats[name] = value;
         public float GetFloat(string name) => m_Floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetColor(string name, Color value) => m_Colors[name] = value;
         public Color GetColor(string name) => m_Colors.TryGetValue(name, out var v) ? v : default;
         public void SetTexture(string name, Texture value) => m_Textures[name] = value;
-        public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out var v) ? v : null;
         public void SetTextureScale(string name, Vector2 value) => m_TextureScales[name] = value;
 
         public bool HasProperty(string name) =>
@@ -70,15 +63,6 @@ namespace UnityEngine
     }
 
     public class RenderTexture : Texture
-    {
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-        }
-    }
-
-    public sealed class Sprite : Object
     {
     }
 

@@ -5,8 +5,6 @@ namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        public string name => "Scene";
-
         public GameObject[] GetRootGameObjects()
         {
             var roots = new List<GameObject>();

@@ -126,7 +126,6 @@ namespace UnityEngine
             var go = new GameObject(source.name, source.transform.GetType());
             go.m_ActiveSelf = source.m_ActiveSelf;
             go.tag = source.tag;
-            go.layer = source.layer;
             map[source] = go;
             map[source.transform] = go.transform;
             foreach (var c in source.m_Components)

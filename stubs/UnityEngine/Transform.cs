@@ -16,9 +16,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
 
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
-        public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -59,28 +57,14 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
-
         public Transform parent
         {
             get => m_Parent;
             set => SetParent(value, true);
         }
 
-        public Transform root
-        {
-            get
-            {
-                var t = this;
-                while (t.m_Parent != null) t = t.m_Parent;
-                return t;
-            }
-        }
-
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public int GetSiblingIndex() => (m_Parent is null ? s_Roots : m_Parent.m_Children).IndexOf(this);
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 
@@ -147,7 +131,5 @@ namespace UnityEngine
     {
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
     }
 }

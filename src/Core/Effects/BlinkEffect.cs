@@ -17,7 +17,6 @@ namespace Classes.Core.Effects
 		public class BlinkPhase
 		{
 			public float Time = 0.2f;
-			public Ease Ease = Ease.Linear;
 		}
 
 		[Serializable]
@@ -47,9 +46,9 @@ namespace Classes.Core.Effects
 			Image.gameObject.SetActive(true);
 			Image.color = info.Color.WithAlpha(wasActive ? Image.color.a : 0f);
 
-			currentTween = Image.DOFade(info.Color.a, info.FadeIn.Time).SetEase(info.FadeIn.Ease).SetUpdate(true).OnComplete(() =>
+			currentTween = Image.DOFade(info.Color.a, info.FadeIn.Time).SetUpdate(true).OnComplete(() =>
 			{
-				currentTween = Image.DOFade(0f, info.FadeOut.Time).SetEase(info.FadeOut.Ease).SetUpdate(true).OnComplete(() =>
+				currentTween = Image.DOFade(0f, info.FadeOut.Time).SetUpdate(true).OnComplete(() =>
 				{
 					currentTween = null;
 					Image.gameObject.SetActive(false);

@@ -12,14 +12,6 @@ namespace UnityEngine
         public float m02, m12, m22, m32;
         public float m03, m13, m23, m33;
 
-        public Matrix4x4(Vector4 column0, Vector4 column1, Vector4 column2, Vector4 column3)
-        {
-            m00 = column0.x; m10 = column0.y; m20 = column0.z; m30 = column0.w;
-            m01 = column1.x; m11 = column1.y; m21 = column1.z; m31 = column1.w;
-            m02 = column2.x; m12 = column2.y; m22 = column2.z; m32 = column2.w;
-            m03 = column3.x; m13 = column3.y; m23 = column3.z; m33 = column3.w;
-        }
-
         public float this[int index]
         {
             get => Unsafe.Add(ref m00, Checked(index));
@@ -35,19 +27,6 @@ namespace UnityEngine
         static int Checked(int index) => (uint)index < 16 ? index : throw new IndexOutOfRangeException("Invalid matrix index!");
 
         public static Matrix4x4 zero => default;
-
-        public static Matrix4x4 identity
-        {
-            get
-            {
-                Matrix4x4 m = default;
-                m.m00 = m.m11 = m.m22 = m.m33 = 1f;
-                return m;
-            }
-        }
-
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
 
         /// <summary>Translation * rotation * scale: scales first, then rotates, then moves.</summary>
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
@@ -101,34 +80,6 @@ namespace UnityEngine
             }
         }
 
-        public float determinant
-        {
-            get
-            {
-                // Laplace expansion along the first row using 2x2 minors of the bottom two rows.
-                float s0 = m20 * m31 - m21 * m30, s1 = m20 * m32 - m22 * m30, s2 = m20 * m33 - m23 * m30;
-                float s3 = m21 * m32 - m22 * m31, s4 = m21 * m33 - m23 * m31, s5 = m22 * m33 - m23 * m32;
-                return m00 * (m11 * s5 - m12 * s4 + m13 * s3)
-                     - m01 * (m10 * s5 - m12 * s2 + m13 * s1)
-                     + m02 * (m10 * s4 - m11 * s2 + m13 * s0)
-                     - m03 * (m10 * s3 - m11 * s1 + m12 * s0);
-            }
-        }
-
-        /// <summary>
-        /// Lengths of the first three columns; when the 3x3 part mirrors (negative determinant) the sign goes on x.
-        /// </summary>
-        public Vector3 lossyScale
-        {
-            get
-            {
-                Vector3 s = new Vector3(((Vector3)GetColumn(0)).magnitude, ((Vector3)GetColumn(1)).magnitude, ((Vector3)GetColumn(2)).magnitude);
-                float det3 = m00 * (m11 * m22 - m12 * m21) - m01 * (m10 * m22 - m12 * m20) + m02 * (m10 * m21 - m11 * m20);
-                if (det3 < 0f) s.x = -s.x;
-                return s;
-            }
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
             Matrix4x4 m = default;
@@ -149,14 +100,6 @@ namespace UnityEngine
                 lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
                 lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
                 lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
-        }
-
-        /// <summary>Transforms a point with the full matrix, including the projective divide.</summary>
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            Vector4 p = this * new Vector4(point.x, point.y, point.z, 1f);
-            float w = 1f / p.w;
-            return new Vector3(p.x * w, p.y * w, p.z * w);
         }
 
         /// <summary>Transforms a point with the affine part only (rotation, scale, translation).</summary>

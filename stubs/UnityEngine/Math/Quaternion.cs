@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public struct Quaternion : IEquatable<Quaternion>
     {
-        public const float kEpsilon = 1E-06f;
-
         public float x;
         public float y;
         public float z;
@@ -71,7 +69,6 @@ namespace UnityEngine
                 }
                 return new Vector3(MakePositive(ex), MakePositive(ey), MakePositive(ez));
             }
-            set => this = Euler(value);
         }
 
         // Radians to degrees in 0..360; values within a ten-thousandth of a degree of 0 or 360 become 0.
@@ -83,14 +80,6 @@ namespace UnityEngine
             return (float)degrees;
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            Vector3 n = axis.normalized;
-            double half = angle * Math.PI / 360.0;
-            float s = (float)Math.Sin(half);
-            return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
-        }
-
         public static Quaternion Inverse(Quaternion q)
         {
             float norm = Dot(q, q);
@@ -98,50 +87,6 @@ namespace UnityEngine
         }
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-        /// <summary>Angle in degrees between two rotations (0 when they are equal within kEpsilon).</summary>
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return dot > 1f - kEpsilon ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
-        /// <summary>Normalised linear blend along the shorter arc; t is clamped to 0..1.</summary>
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float sign = Dot(a, b) < 0f ? -1f : 1f;
-            return Normalize(new Quaternion(
-                a.x + (sign * b.x - a.x) * t, a.y + (sign * b.y - a.y) * t,
-                a.z + (sign * b.z - a.z) * t, a.w + (sign * b.w - a.w) * t));
-        }
-
-        /// <summary>Spherical blend along the shorter arc; t is clamped to 0..1.</summary>
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            double dot = Dot(a, b);
-            double sign = 1.0;
-            if (dot < 0.0)
-            {
-                dot = -dot;
-                sign = -1.0;
-            }
-            if (dot > 0.9995) return Lerp(a, b, t);
-            double theta = Math.Acos(dot);
-            double sinTheta = Math.Sin(theta);
-            double wa = Math.Sin((1.0 - t) * theta) / sinTheta;
-            double wb = sign * Math.Sin(t * theta) / sinTheta;
-            return Normalize(new Quaternion(
-                (float)(wa * a.x + wb * b.x), (float)(wa * a.y + wb * b.y),
-                (float)(wa * a.z + wb * b.z), (float)(wa * a.w + wb * b.w)));
-        }
-
-        static Quaternion Normalize(Quaternion q)
-        {
-            float mag = (float)Math.Sqrt(Dot(q, q));
-            return mag < Mathf.Epsilon ? identity : new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
-        }
 
         /// <summary>Combined rotation: rhs is applied first, then lhs.</summary>
         public static Quaternion operator *(Quaternion lhs, Quaternion rhs)
@@ -161,10 +106,6 @@ namespace UnityEngine
             Vector3 t = Vector3.Cross(q, point) * 2f;
             return point + t * rotation.w + Vector3.Cross(q, t);
         }
-
-        // Equal when the dot product is within kEpsilon of 1 (so q and -q are not equal, as in Unity).
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) => Dot(lhs, rhs) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) => !(lhs == rhs);
 
         public bool Equals(Quaternion other) => x == other.x && y == other.y && z == other.z && w == other.w;
         public override bool Equals(object other) => other is Quaternion q && Equals(q);

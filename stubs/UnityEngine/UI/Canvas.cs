@@ -1,10 +1,6 @@
-// Stand-in for Unity's Canvas and CanvasGroup: state only (Engine.VisibleTexts reads the group alpha).
+// Stand-in for Unity's CanvasGroup: state only (Engine.VisibleTexts reads the group alpha).
 namespace UnityEngine
 {
-    public sealed class Canvas : Behaviour
-    {
-    }
-
     public sealed class CanvasGroup : Behaviour
     {
         private float m_Alpha = 1f;
@@ -15,7 +11,6 @@ namespace UnityEngine
             set => m_Alpha = Mathf.Clamp01(value);
         }
 
-        public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's graphics (UIBehaviour, Graphic, MaskableGraphic, Image, RawImage, Text): state only, nothing is drawn.
+// Stand-in for Unity UI's graphics (UIBehaviour, Graphic, MaskableGraphic, Image, Text): state only, nothing is drawn.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.EventSystems
@@ -38,20 +38,6 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        private float m_FillAmount = 1f;
-
-        public Sprite sprite { get; set; }
-
-        public float fillAmount
-        {
-            get => m_FillAmount;
-            set => m_FillAmount = Mathf.Clamp01(value);
-        }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Text : MaskableGraphic
@@ -63,7 +49,5 @@ namespace UnityEngine.UI
             get => m_Text;
             set => m_Text = value ?? "";
         }
-
-        public int fontSize { get; set; } = 14;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity UI's controls (Selectable, Button, Scrollbar, ScrollRect): state and events, no pointer handling.
+// Stand-in for Unity UI's controls (Selectable, Scrollbar, ScrollRect): state and events, no pointer handling.
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
@@ -7,21 +7,6 @@ namespace UnityEngine.UI
     public abstract class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
-    {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get => m_OnClick;
-            set => m_OnClick = value;
-        }
     }
 
     public class Scrollbar : Selectable
@@ -55,7 +40,6 @@ namespace UnityEngine.UI
         public ScrollEvent onValueChanged
         {
             get => m_OnValueChanged;
-            set => m_OnValueChanged = value;
         }
     }
 

@@ -17,10 +17,6 @@ namespace Classes.Core.Utils.Voxels
 		public float xEdge;
 		public float yEdge;
 
-		public Voxel()
-		{
-		}
-
 		/// <summary>A filled voxel with no crossing on its edges.</summary>
 		public Voxel(Vector2 position)
 		{

@@ -40,10 +40,6 @@ namespace Classes.Impl.Levels.Musics {
             }    
         }
 
-        /// <summary>
-        /// Plays the current clip at its pitch, fading in to its volume; a fade still running (the
-        /// pause menu's) is dropped. Fades run on unscaled time, as popups pause gameplay.
-        /// </summary>
         public void StartWithFade () {
             MusicsAudioSource.DOKill();
             MusicsAudioSource.clip = CurrentClip.Clip;
@@ -66,9 +62,6 @@ namespace Classes.Impl.Levels.Musics {
             MusicsAudioSource.DOFade(0, StopFadeDuration).SetUpdate(true).OnComplete(Stop);
         }
 
-        /// <summary>
-        /// The pitch drops to zero with the volume, like a record slowing down.
-        /// </summary>
         public void StopWithFadeAndPitch () {
             DOTween.To(() => MusicsAudioSource.pitch, pitch => MusicsAudioSource.pitch = pitch, 0, StopFadeDuration).SetUpdate(true);
             StopWithFade();
