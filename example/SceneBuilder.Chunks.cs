@@ -136,12 +136,11 @@ namespace Example
             return tube;
         }
 
-        // 30 % of the emitter's fluid less what the other tubes need; itself an input tube that reduces nothing.
+        // 30 % of the emitter's fluid less what the other tubes need.
         static void AddEndTube(Transform chunk, float x, float y)
         {
             var tube = AddInputTube<EndTube>(chunk, "EndTube", x, y, 30);
             tube.RelativeTargetFluidsInside = true;
-            tube.ReduceFluidFromEndTube = false;
         }
 
         static void AddGem(Transform chunk, float x, float y)

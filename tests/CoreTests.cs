@@ -103,5 +103,14 @@ public class CoreTests
         Engine.Run(0.35f);
         Assert.InRange(shine.CurrentShineLocation, 0.2f, 1.2f); // half way from -0.3 to 1.3
         Assert.False(shared.HasProperty("_ShineLocation"));
+
+        // Destroyed, it stops and lets its copy go.
+        Material copy = shine.TargetMaterial;
+        UnityEngine.Object.Destroy(shine.gameObject);
+        Engine.Run(0.1f);
+        float location = copy.GetFloat("_ShineLocation");
+        Engine.Run(0.2f);
+        Assert.Equal(location, copy.GetFloat("_ShineLocation"));
+        Assert.True(copy == null);
     }
 }

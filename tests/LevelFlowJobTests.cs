@@ -99,10 +99,10 @@ public class LevelFlowJobTests
     {
         // The emitters of an attempt run dry 8 s after it starts unless time stands still.
         string output = Isolated.Start("wait 3\nclick OnRestartClick\nwait 1\nclick OnRestartClick\nwait 1\nclick OnMenuClick\nwait 9\nscreen\n" +
-                                       "click Hide\nwait 8\nclick OnMenuClick\nclick OnSkipClick\nwait 1.5");
+                                       "click Hide\nwait 0.1\nclick OnMenuClick\nwait 0.5\nscreen\nclick Hide\nwait 8\nclick OnMenuClick\nclick OnSkipClick\nwait 1.5");
         InOrder(output, "[event] LevelPopupShown Menu Pause", "> wait 9", "[screen] Menu/PauseTitle: PAUSE", "[screen] RWButton/Label: SKIP LEVEL",
                 "[screen] LevelInfoTab/LevelNumber: LEVEL 1", "[screen] LevelInfoTab/TryNumber: ATTEMPT 3", "> click Hide", "[event] LevelPopupHide",
-                "[fluid] emitters stopped", "> click OnSkipClick", "[event] LevelStarted level 2 ");
+                "> wait 0.5", "[screen] Menu/PauseTitle: PAUSE", "[fluid] emitters stopped", "> click OnSkipClick", "[event] LevelStarted level 2 ");
         int paused = output.IndexOf("> wait 9");
         Assert.DoesNotContain("emitters stopped", output.Substring(paused, output.IndexOf("> click Hide") - paused));
     }

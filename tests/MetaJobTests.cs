@@ -5,9 +5,11 @@ using Classes.Core.Effects;
 using Classes.Core.External.Ads;
 using Classes.Core.Storage;
 using Classes.Impl.Levels;
+using Classes.Impl.Levels.UI;
 using Classes.Impl.Levels.UpsideDown;
 using Classes.Impl.Loading;
 using Classes.Impl.Missions;
+using Classes.Impl.Overlay.Windows.Shop;
 using Classes.Impl.Utils;
 using Classes.Impl.VirtualCurrency;
 using Example;
@@ -62,6 +64,16 @@ public class MetaJobTests
                 "[screen] LIMEView/State: LOCKED", "[screen] Content/RareLabel: RARE", "[screen] RUBYView/Name: RUBY", "[screen] Content/EpicLabel: EPIC",
                 "[screen] GOLDView/Name: GOLD", "[event] CustomizationItemApplied FluidWATER", "[screen] CALMView/State: OWNED",
                 "[screen] DRIVEView/State: LOCKED", "[event] CustomizationItemApplied MusicCALM", "[audio] Play MusicCALM on Music");
+        Isolated.Run(nameof(ShopPopInBody));
+    }
+
+    // Tabs switched away and back during the pop-in: the items grow back to full size.
+    static void ShopPopInBody()
+    {
+        Build().Play("wait 3\nclick OnMenuClick\nclick OnCustomizeClick\nwait 0.3\nclick OnMusicsTabClick\nclick OnFluidTabClick\nwait 1");
+        Transform items = UnityEngine.Object.FindObjectOfType<OverlayShopWindow>().FluidTabShowRoot.transform;
+        for (int i = 0; i < items.childCount; i++)
+            Assert.Equal(1f, items.GetChild(i).localScale.x);
     }
 
     [Fact]
@@ -83,7 +95,20 @@ public class MetaJobTests
         InOrder(Isolated.Start(score + "wait 10\nclick OnPlayClick\nwait 0.5", "--save", save),
                 "[screen] ScoreTab/Score: SCORE: 1", "[screen] ScoreTab/ScoreContext: +1", "> click OnPlayClick", "[leaderboard] score 1 to BestScore");
         InOrder(Isolated.Start(score + "wait 1.4\nscreen", "--save", save), "[screen] ScoreTab/Score: SCORE: 1", "> wait 1.4", "[screen] ScoreTab/ScoreContext: BEST: 1");
+        Isolated.Run(typeof(MetaJobTests), nameof(InfoTabsBody));
     });
+
+    // A tab chosen while the switching loop fades a tab out stays.
+    static void InfoTabsBody()
+    {
+        Build().Play("wait 4");
+        UILevelInfoPanel panel = UILevelInfoPanel.Instance;
+        panel.Show(UILevelInfoPanel.InfoPanelBehavior.ShowBothAnimated);
+        Engine.Run(panel.TabsSwitchInterval + 0.1f);
+        panel.Show(UILevelInfoPanel.InfoPanelBehavior.ShowCurrentLevelInfo);
+        Engine.Run(3f);
+        Assert.Equal(UILevelInfoPanel.InfoPanelTab.LevelInfo, panel.CurrentTab);
+    }
 
     [Fact]
     public void J30_ShareRateAndLeaderboardReachTheirStandIns()

@@ -3,10 +3,12 @@ using System.Linq;
 using Classes.Core;
 using Classes.Impl.Levels;
 using Classes.Impl.Levels.Chunks.Environment;
+using Classes.Impl.Levels.Chunks.Environment.Motion;
 using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
 using Classes.Impl.Missions;
 using Classes.Impl.Voxels;
 using Classes.Impl.Voxels.Core;
+using DG.Tweening;
 using Example;
 using UnityEngine;
 using UnityEngine.Host;
@@ -57,6 +59,21 @@ public class PlayJobTests
         Vector3 from = Camera.main.ScreenToWorldPoint(new Vector3(540f, 1400f, 0f)), to = Camera.main.ScreenToWorldPoint(new Vector3(540f, 1300f, 0f));
         for (float t = 0f; t <= 1f; t += 0.1f)
             Assert.DoesNotContain(true, VoxelsNear(maps[0], Vector3.Lerp(from, to, t), 0.15f));
+
+        // A snapped dig is centred on the nearest voxel, so the 3 x 3 voxels around that one go.
+        VoxelMap map = maps[0];
+        Vector2 step = map.VoxelPosition(1, 1) - map.VoxelPosition(0, 0);
+        Assert.DoesNotContain(false, VoxelsNear(map, map.transform.TransformPoint(map.VoxelPosition(5, 5)), 1.5f * step.x));
+        digging.PerformDigging(map.transform.TransformPoint(map.VoxelPosition(5, 5) + step / 3f), 1.5f * step.x, 0, snapToGrid: true);
+        for (int x = 4; x <= 6; x++)
+            for (int y = 4; y <= 6; y++)
+                Assert.False(map.GetVoxel(x, y).state);
+
+        // A destroyed controller hears no more touches.
+        Object.Destroy(digging.gameObject);
+        bool[] left = maps.SelectMany(Voxels).ToArray();
+        Assert.DoesNotContain("DiggingSfx", commands.Play("wait 0.1\ntouch 540 1000\ntouch 540 900\nrelease"));
+        Assert.Equal(left, maps.SelectMany(Voxels));
     }
 
     [Fact]
@@ -139,6 +156,10 @@ public class PlayJobTests
         Assert.True(bomb == null);
         Assert.Contains("[audio] PlayOneShot explosion", output);
         Assert.DoesNotContain(true, VoxelsNear(map, place, 0.6f));
+
+        // A bomb set off and then retried within its delay never goes off.
+        commands.Play("click OnRestartClick\nwait 3\nfluid WaterBomb 5\nclick OnRestartClick\nwait 1.5");
+        Assert.Single(exploded);
     }
 
     [Fact]
@@ -184,6 +205,15 @@ public class PlayJobTests
         }
         Assert.InRange(xs.Max() - xs.Min(), 0.85f, 1.0001f);
         Assert.Equal(16, angles.Count);
+
+        // A whole turn a loop spins on as well.
+        var rotation = rotor.GetComponent<LevelItemRotation>();
+        rotation.Tween.Kill();
+        rotation.RotationMultiplier = 2;
+        rotation.StartMotion();
+        float before = rotor.eulerAngles.z;
+        commands.Play("wait 0.25");
+        Assert.NotEqual(before, rotor.eulerAngles.z);
 
         commands.Play("fluid EndTube 30");
         (float x, float angle) = (mover.position.x, rotor.eulerAngles.z);

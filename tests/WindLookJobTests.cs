@@ -8,6 +8,7 @@ using Classes.Impl.Levels.Skins;
 using Classes.Impl.Levels.UI;
 using Classes.Impl.VirtualCurrency;
 using Example;
+using Obi;
 using UnityEngine;
 using Xunit;
 using static JobScene;
@@ -61,6 +62,14 @@ public class WindLookJobTests
         fluid.SetFluidRenderMode(FluidController.FluidType.Smoke);
         Assert.Same(fluid.SmokeFluidMaterial, fluid.MainFluidRenderer.fluidMaterial);
         Assert.Equal(fluid.SmokeFluidMaterial.GetColor("_Color"), fluid.GetFluidColor());
+
+        // Foam switched off stays off once the emitter starts.
+        var foamy = new GameObject("Foamy", typeof(ObiEmitter), typeof(ObiParticleRenderer), typeof(ObiFoamGenerator), typeof(FluidEmitterBase)).GetComponent<FluidEmitterBase>();
+        foamy.DisableFoamGeneratorIfExist();
+        foamy.StartEmitting();
+        commands.Play("wait 0.1");
+        Assert.True(foamy.IsObiEmitterEnabled);
+        Assert.False(foamy.GetComponent<ObiFoamGenerator>().enabled);
     }
 
     [Fact]

@@ -28,7 +28,9 @@ namespace DG.Tweening
     public enum RotateMode
     {
         /// <summary>Each axis turns the short way (at most 180 degrees).</summary>
-        Fast
+        Fast,
+        /// <summary>Each axis turns by the whole difference, beyond 360 degrees too.</summary>
+        FastBeyond360
     }
 
     public static class DOTween

@@ -88,6 +88,10 @@ namespace Classes.Impl.Fluid {
 
 
                 var gyroValue = Input.gyro.attitude.eulerAngles.z;
+                // Euler angles run 0..360, so a slight left tilt (near 360) becomes negative.
+                if (gyroValue >= 180f) {
+                    gyroValue -= 360f;
+                }
                 gyroValue = Mathf.Clamp(gyroValue, -MaxFluidWindGyroscopeRotation, MaxFluidWindGyroscopeRotation);
                 return gyroValue;
             }

@@ -29,6 +29,8 @@ namespace Classes.Impl.Fluid {
                 if (advector != null) {
                     Destroy(advector.gameObject);
                 }
+                // Let go, so enabling the emitter later does not switch the foam back on.
+                ObiFoamGenerator = null;
             }
             else {
                 Debug.Log("ObiFoamGenerator == null");

@@ -126,8 +126,9 @@ namespace Classes.Impl.Missions
 
         public void ShowDelayed(float d)
         {
-            // Only one handle is kept, so a second call overwrites it and the first scheduled show
-            // can no longer be cancelled.
+            // Only one handle is kept, so a show still pending is cancelled before it is
+            // overwritten.
+            CancelShowDelayed();
             showDelayedEvent = GameScheduler.Schedule(d, () => { Show(); });
         }
 

@@ -41,12 +41,20 @@ namespace Classes.Impl.Utils
             CurrentShineLocation = -0.3f;
 
             // Loops forever, restarting at -0.3 each time; SetUpdate(true) uses unscaled time so
-            // it keeps running while the game is paused.
-            DOTween.To(() => CurrentShineLocation,
+            // it keeps running while the game is paused. OnDestroy kills it.
+            shineTween = DOTween.To(() => CurrentShineLocation,
                 (value) => CurrentShineLocation = value,
                 1.3f, ShineTime)
                 .SetLoops(-1)
                 .SetUpdate(true);
+        }
+
+        private Tween shineTween;
+
+        private void OnDestroy()
+        {
+            shineTween.Kill();
+            Destroy(TargetMaterial);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace Classes.Impl.Voxels
 
                 Vector3 localPosition = voxelMap.VoxelMap.transform.InverseTransformPoint(worldPosition);
                 // FX start only for a map whose edit reported a change.
-                if (!voxelMap.PerformDigging(localPosition, radius, newState, stencilIndex, shouldRefresh:shouldRefresh))
+                if (!voxelMap.PerformDigging(localPosition, radius, newState, stencilIndex, shouldRefresh:shouldRefresh, snapToGridFactor:snapToGrid ? 1f : 0f))
                 {
                     continue;
                 }
@@ -107,14 +107,18 @@ namespace Classes.Impl.Voxels
             VoxelMaps = new List<VoxelMapController>();
             // Maps register through messages from their own Start and OnDestroy, so this must run
             // in Awake before any map's Start or that map is never tracked.
-            GameMessenger.AddEventListener<VoxelMapController>(VoxelMapController.CreatedEN, controller =>
-            {
-                VoxelMaps.Add(controller);
-            });
-            GameMessenger.AddEventListener<VoxelMapController>(VoxelMapController.DestroyedEN, controller =>
-            {
-                VoxelMaps.Remove(controller);
-            });
+            GameMessenger.AddEventListener<VoxelMapController>(VoxelMapController.CreatedEN, OnVoxelMapCreated);
+            GameMessenger.AddEventListener<VoxelMapController>(VoxelMapController.DestroyedEN, OnVoxelMapDestroyed);
+        }
+
+        private void OnVoxelMapCreated(VoxelMapController controller)
+        {
+            VoxelMaps.Add(controller);
+        }
+
+        private void OnVoxelMapDestroyed(VoxelMapController controller)
+        {
+            VoxelMaps.Remove(controller);
         }
 
         // Digging FX
@@ -287,15 +291,18 @@ namespace Classes.Impl.Voxels
 
         protected void Awake()
         {
-            GameMessenger.AddEventListener("LevelDeactivated", () => {
-                if (IsDiggingFXActive)
-                {
-                    StopDiggingFX();
-                }
-            });
+            GameMessenger.AddEventListener("LevelDeactivated", OnLevelDeactivated);
             InitializeInput();
             InitializeVoxelMaps();
             InitializeExplosionInteraction();
+        }
+
+        private void OnLevelDeactivated()
+        {
+            if (IsDiggingFXActive)
+            {
+                StopDiggingFX();
+            }
         }
 
         protected void Update()
@@ -307,6 +314,19 @@ namespace Classes.Impl.Voxels
         {
             // Stops sound and shake when the app pauses, since no touch-up may arrive.
             StopDiggingFX();
+        }
+
+        protected void OnDestroy()
+        {
+            // The touch events are static and the messenger outlives this object, so a destroyed
+            // controller lets go of both.
+            EasyTouch.On_TouchDown -= OnTouch;
+            EasyTouch.On_TouchUp   -= OnTouchFinished;
+            EasyTouch.On_TouchStart -= OnTouchStarted;
+            GameMessenger.RemoveEventListener("LevelDeactivated", OnLevelDeactivated);
+            GameMessenger.RemoveEventListener<VoxelMapController>(VoxelMapController.CreatedEN, OnVoxelMapCreated);
+            GameMessenger.RemoveEventListener<VoxelMapController>(VoxelMapController.DestroyedEN, OnVoxelMapDestroyed);
+            GameMessenger.RemoveEventListener<Explosive>("ExplosiveExploded", OnExplosiveExploded);
         }
     }
 }

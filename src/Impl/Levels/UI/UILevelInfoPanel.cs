@@ -69,6 +69,10 @@ namespace Classes.Impl.Levels.UI
             {
                 GameScheduler.Cancel(ref currentTabsSwitchDelayedEvent);
             }
+            // So does a tab fade of the loop, whose completion would switch the tab and schedule
+            // the next switch.
+            CurrentScoreTab.DOKill();
+            LevelInfoTab.DOKill();
             
             if (b == InfoPanelBehavior.ShowCurrentLevelInfo)
             {

@@ -206,10 +206,17 @@ namespace Classes.Impl.Levels.UI
         private void Awake()
         {
             // Hides the button at once when ads are removed while the popup exists.
-            EasyMobile.Advertising.AdsRemoved += () =>
-            {
-                UIRemoveAdsButton.gameObject.SetActive(false);
-            };
+            EasyMobile.Advertising.AdsRemoved += OnAdsRemoved;
+        }
+
+        private void OnDestroy()
+        {
+            EasyMobile.Advertising.AdsRemoved -= OnAdsRemoved;
+        }
+
+        private void OnAdsRemoved()
+        {
+            UIRemoveAdsButton.gameObject.SetActive(false);
         }
     }
 }

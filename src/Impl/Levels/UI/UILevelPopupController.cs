@@ -125,6 +125,11 @@ namespace Classes.Impl.Levels.UI {
 							/// Show() pauses gameplay and they must still play while paused.
 							/// </summary>
 							public void StartMotion(float scaleFrom, float scaleTo, Ease scaleEase, float alphaFrom, float alphaTo, float time, SoundData motionSound, bool hideOnComplete, System.Action onComplete = null){
+								// A motion still running from an earlier Show or Hide stops here, so
+								// its completion cannot hide this one's background.
+								Background.DOKill();
+								Popup.transform.DOKill();
+								
 								//Show background:
 								Background.gameObject.SetActive(true);
 								

@@ -130,6 +130,10 @@ namespace Classes.Impl.Levels.UI {
 					private void InitializeLevelInteraction () {
 						EasyTouch.On_DoubleTap += OnDoubleTap;
 					}
+					
+					private void OnDestroy () {
+						EasyTouch.On_DoubleTap -= OnDoubleTap;
+					}
 		
 	}
 }

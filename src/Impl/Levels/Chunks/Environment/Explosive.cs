@@ -77,6 +77,13 @@ namespace Classes.Impl.Levels.Chunks.Environment
             isExploded = true;
             GameScheduler.Schedule(ExplosionDelay, () =>
                                                    {
+                                                       // Destroyed during the delay (the level
+                                                       // was retried), it no longer explodes.
+                                                       if (this == null)
+                                                       {
+                                                           return;
+                                                       }
+
                                                        if (FXPrefab != null)
                                                        {
                                                            GameObject fx = Instantiate(FXPrefab.gameObject);

@@ -127,8 +127,9 @@ namespace Classes.Impl.Overlay.Windows.Shop
                 {
                     continue;
                 }
-                // The target scale is read before zeroing it. Running this again while a previous
-                // pop-in is still tweening captures a partial scale as the new target.
+                // A previous pop-in still tweening is finished first, so the target scale read
+                // before zeroing it is the full one.
+                child.transform.DOKill(true);
                 var reqScale = child.transform.localScale;
                 var delay = childShowDelay + itemsShown * TabItemShowInterval;
                 child.transform.localScale = Vector3.zero;

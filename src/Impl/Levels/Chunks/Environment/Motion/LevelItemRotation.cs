@@ -7,12 +7,13 @@ namespace Classes.Impl.Levels.Chunks.Environment.Motion {
         protected override Tween CreateMotionTween()
         {
             // Incremental loops add a further 180 × multiplier each cycle, giving continuous
-            // rotation instead of swinging back and forth.
+            // rotation instead of swinging back and forth; the whole turn is kept, not its
+            // shortest path.
             LoopType = LoopType.Incremental;
 
             Vector3 angles = transform.rotation.eulerAngles;
             return transform.DORotate(new Vector3(angles.x, angles.y, angles.z + 180 * RotationMultiplier), Time,
-                RotateMode.Fast);
+                RotateMode.FastBeyond360);
         }
     }
 }

@@ -26,9 +26,9 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
                 return;
             }
 
-            // Fluid needed by tubes marked ReduceFluidFromEndTube is taken out before the
-            // percentage is applied.
-            var tubes = FindObjectsOfType<InputTube>().Where(tube => tube.ReduceFluidFromEndTube);
+            // Fluid needed by tubes marked ReduceFluidFromEndTube, end tubes aside, is taken out
+            // before the percentage is applied.
+            var tubes = FindObjectsOfType<InputTube>().Where(tube => tube.ReduceFluidFromEndTube && !(tube is EndTube));
             int reducedFluidAmount = 0;
             foreach (InputTube tube in tubes)
             {

@@ -214,9 +214,9 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
 
             var filledAfter = IsFilled;
 
-            // Particles are absorbed while filling; once filled they are killed only if
-            // KillFluidWhenFilled is set, otherwise they stay in the simulation.
-            if (!IsFilled || (filledAfter && KillFluidWhenFilled)) {
+            // Particles are absorbed while filling, the one that fills it too; once filled they
+            // are killed only if KillFluidWhenFilled is set, otherwise they stay in the simulation.
+            if (!filled || (filledAfter && KillFluidWhenFilled)) {
                 FluidController.Instance.KillFluidParticleByContact(c);
             }
             
