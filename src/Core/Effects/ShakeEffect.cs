@@ -19,6 +19,9 @@ namespace Classes.Core.Effects
 			if (parent != null)
 				parent.transform.position = Vector3.zero;
 
+			// A shake still running is finished first, so its completion cannot clear the state
+			// of this one.
+			Camera.main.DOKill(true);
 			Camera.main
 				.DOShakePosition(info.Time, info.Amount, 10, 90, true)
 				.OnStart(() =>

@@ -276,8 +276,8 @@ namespace Classes.Core.External.Ads
 		}
 
 		/// <summary>
-		/// finished is not read, so listeners get the same event for a skipped video and a finished
-		/// one.
+		/// Sound comes back either way; only a video watched to its end is broadcast as completed,
+		/// so a skipped one earns no reward.
 		/// </summary>
 		private void OnNetworkRewardedVideoCompleted(bool finished)
 		{
@@ -285,7 +285,8 @@ namespace Classes.Core.External.Ads
 
 			SingletonBehaviour<SoundController>.Instance.InvalidateMuteState();
 
-			GameMessenger.Broadcast(RewardedVideoCompletedEN); 
+			if (finished)
+				GameMessenger.Broadcast(RewardedVideoCompletedEN); 
 		}
 
 
