@@ -191,7 +191,7 @@ namespace Classes.Impl.Levels
 
             // Saved states are discarded once the level is completed, so the next level does not
             // load them.
-            GameMessenger.AddEventListener("LevelCompleted", this.ClearLevelItemsStateData);
+            GameMessenger.AddEventListener(LevelsController.LevelCompletedEN, this.ClearLevelItemsStateData);
 
             if (ItemsStateData != null)
                 foreach (KeyValuePair<int, string> kvp in ItemsStateData)
@@ -223,7 +223,7 @@ namespace Classes.Impl.Levels
 
         void ShutdownLevelItems()
         {
-            GameMessenger.RemoveEventListener("LevelCompleted", this.ClearLevelItemsStateData);
+            GameMessenger.RemoveEventListener(LevelsController.LevelCompletedEN, this.ClearLevelItemsStateData);
         }
 
         #endregion

@@ -159,9 +159,9 @@ namespace Classes.Impl.Missions
 
         private void InitializeLevelCallbacks()
         {
-            GameMessenger.AddEventListener("LevelSetupCompleted", OnLevelStarted);
-            GameMessenger.AddEventListener("LevelCompleted", OnLevelCompletedOrFailed);
-            GameMessenger.AddEventListener("LevelFailed", OnLevelCompletedOrFailed);
+            GameMessenger.AddEventListener(Level.LevelSetupCompletedEN, OnLevelStarted);
+            GameMessenger.AddEventListener(LevelsController.LevelCompletedEN, OnLevelCompletedOrFailed);
+            GameMessenger.AddEventListener(LevelsController.LevelFailedEN, OnLevelCompletedOrFailed);
         }
 
         private void Awake()

@@ -169,19 +169,19 @@ namespace Classes.Impl.Missions
 
         private void InitializeShowHide()
         {
-            GameMessenger.AddEventListener("LevelActivated", () => {
+            GameMessenger.AddEventListener(Level.LevelActivatedEN, () => {
                 if (Level.Current.IsFirstAttemptOrFirstAttemptInThisSession)
                 {
                     ShowDelayed(ShowDelay);
                 }
             });
-            GameMessenger.AddEventListener<bool>("LevelStarted", (withPreview)=> {
+            GameMessenger.AddEventListener<bool>(Level.LevelStartedEN, (withPreview)=> {
                 if (!withPreview)
                 {
                     ShowDelayed(ShowDelayEx);
                 }
             });
-            GameMessenger.AddEventListener("LevelPopupShown", () => {
+            GameMessenger.AddEventListener(UILevelPopupController.ShowEN, () => {
                 if (IsShown)
                 {
                     var content = UILevelPopupController.Instance.CurrentActiveContent;
@@ -199,7 +199,7 @@ namespace Classes.Impl.Missions
                     }
                 }
             });
-            GameMessenger.AddEventListener("LevelPopupHide", () => {
+            GameMessenger.AddEventListener(UILevelPopupController.HideEN, () => {
                 if (Level.Current != null)
                 {
                     if (Level.Current.IsLevelActivated && IsShown)
@@ -210,7 +210,7 @@ namespace Classes.Impl.Missions
             });
             // Cancels any pending show before hiding, so a late delayed Show cannot reopen the
             // panel on a deactivated level.
-            GameMessenger.AddEventListener("PreviousLevelDeactivated", ()=> {
+            GameMessenger.AddEventListener(LevelsController.PreviousLevelDeactivatedEN, ()=> {
                 CancelShowDelayed();
                 Hide(hideNow: true);
             });

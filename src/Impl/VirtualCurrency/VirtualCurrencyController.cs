@@ -28,7 +28,7 @@ namespace Classes.Impl.VirtualCurrency
 
 		private void InitializeGemsInteraction()
 		{
-			GameMessenger.AddEventListener<Gem>("GemCollected", gem => Amount++);
+			GameMessenger.AddEventListener<Gem>(Gem.CollectedEN, gem => Amount++);
 		}
 
 		public bool IsEnoughCurrencyToPurchaseItem(CustomizationItemBase i)

@@ -210,7 +210,7 @@ namespace Classes.Impl.Voxels
 
         private void InitializeExplosionInteraction()
         {
-            GameMessenger.AddEventListener<Explosive>("ExplosiveExploded", OnExplosiveExploded);
+            GameMessenger.AddEventListener<Explosive>(Explosive.ExplodedEN, OnExplosiveExploded);
         }
 
         private void InitializeInput()
@@ -291,7 +291,7 @@ namespace Classes.Impl.Voxels
 
         protected void Awake()
         {
-            GameMessenger.AddEventListener("LevelDeactivated", OnLevelDeactivated);
+            GameMessenger.AddEventListener(Level.LevelDeactivatedEN, OnLevelDeactivated);
             InitializeInput();
             InitializeVoxelMaps();
             InitializeExplosionInteraction();
@@ -323,10 +323,10 @@ namespace Classes.Impl.Voxels
             EasyTouch.On_TouchDown -= OnTouch;
             EasyTouch.On_TouchUp   -= OnTouchFinished;
             EasyTouch.On_TouchStart -= OnTouchStarted;
-            GameMessenger.RemoveEventListener("LevelDeactivated", OnLevelDeactivated);
+            GameMessenger.RemoveEventListener(Level.LevelDeactivatedEN, OnLevelDeactivated);
             GameMessenger.RemoveEventListener<VoxelMapController>(VoxelMapController.CreatedEN, OnVoxelMapCreated);
             GameMessenger.RemoveEventListener<VoxelMapController>(VoxelMapController.DestroyedEN, OnVoxelMapDestroyed);
-            GameMessenger.RemoveEventListener<Explosive>("ExplosiveExploded", OnExplosiveExploded);
+            GameMessenger.RemoveEventListener<Explosive>(Explosive.ExplodedEN, OnExplosiveExploded);
         }
     }
 }

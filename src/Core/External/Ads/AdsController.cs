@@ -321,7 +321,7 @@ namespace Classes.Core.External.Ads
 
 		private void Awake()
 		{
-			GameMessenger.AddEventListener<IAPProduct, bool> ("InAppPurchaseFinished", OnPurchaseFinished);
+			GameMessenger.AddEventListener<IAPProduct, bool> (InAppController.PurchaseFinishedEN, OnPurchaseFinished);
 		}
 
 		private void Start()

@@ -68,16 +68,16 @@ namespace Classes.Impl.Levels.Musics {
         }
 
         private void InitializeEvents() {
-            GameMessenger.AddEventListener<bool>("LevelStarted", delegate(bool withPreview) {
+            GameMessenger.AddEventListener<bool>(Level.LevelStartedEN, delegate(bool withPreview) {
                 StartWithFadeDelayed();
             });
-            GameMessenger.AddEventListener("LevelFailed", delegate {
+            GameMessenger.AddEventListener(LevelsController.LevelFailedEN, delegate {
                 StopWithFadeAndPitch();
             });
-            GameMessenger.AddEventListener("PreviousLevelDeactivated", delegate {
+            GameMessenger.AddEventListener(LevelsController.PreviousLevelDeactivatedEN, delegate {
                 Stop();
             });
-            GameMessenger.AddEventListener("LevelCompleted", delegate {
+            GameMessenger.AddEventListener(LevelsController.LevelCompletedEN, delegate {
                 // The next clip is chosen at level completion so it is ready for the next level.
                 ApplyCurrentClip();
 				StopWithFade();

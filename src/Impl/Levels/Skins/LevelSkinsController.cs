@@ -65,7 +65,7 @@ namespace Classes.Impl.Levels.Skins {
 								// sets the rotation order.
 								Skins = new List<LevelSkin>(GetComponentsInChildren<LevelSkin>());
 								
-								GameMessenger.AddEventListener("LevelSetupStarted", UpdateCurrentLevelSkin);
+								GameMessenger.AddEventListener(Level.LevelSetupStartedEN, UpdateCurrentLevelSkin);
 							}
 			
 		}

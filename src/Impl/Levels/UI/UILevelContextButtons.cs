@@ -57,22 +57,22 @@ namespace Classes.Impl.Levels.UI
 
         private void InitializeShowHide()
         {
-            GameMessenger.AddEventListener("LevelSetupCompleted", Hide);
-            GameMessenger.AddEventListener("LevelActivated", () =>
+            GameMessenger.AddEventListener(Level.LevelSetupCompletedEN, Hide);
+            GameMessenger.AddEventListener(Level.LevelActivatedEN, () =>
             {
                 GameScheduler.Schedule(0.15f, Show);
             });
 
-            GameMessenger.AddEventListener<EndTube>("EndTubeFilled", (tube) =>
+            GameMessenger.AddEventListener<EndTube>(EndTube.EndTubeFilledEN, (tube) =>
             {
                 // Waits for the tube's blink fade-in before hiding, so the buttons leave after the
                 // fill effect starts.
                 GameScheduler.Schedule(tube.FillEffects.Blink.FadeIn.Time, Hide);
             });
             
-            GameMessenger.AddEventListener("LevelPopupShown", Hide);
+            GameMessenger.AddEventListener(UILevelPopupController.ShowEN, Hide);
             
-            GameMessenger.AddEventListener("LevelPopupHide", () =>
+            GameMessenger.AddEventListener(UILevelPopupController.HideEN, () =>
             {
                 // Only reappear when a popup closes over a running level, not over a finished or
                 // not-yet-active one.

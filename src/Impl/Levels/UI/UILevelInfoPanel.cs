@@ -321,7 +321,7 @@ namespace Classes.Impl.Levels.UI
         {
             InitializeShowHide();
 
-            GameMessenger.AddEventListener("LevelPopupShown", () =>
+            GameMessenger.AddEventListener(UILevelPopupController.ShowEN, () =>
             {
                 var popupContent = SingletonBehaviour<UILevelPopupController>.Instance.CurrentActiveContent;
                 
@@ -331,12 +331,12 @@ namespace Classes.Impl.Levels.UI
                 }
             });
             
-            GameMessenger.AddEventListener("LevelPopupHide", () =>
+            GameMessenger.AddEventListener(UILevelPopupController.HideEN, () =>
             {
                 Hide();
             });
             
-            GameMessenger.AddEventListener<bool>("LevelStarted", (withPreview) =>
+            GameMessenger.AddEventListener<bool>(Level.LevelStartedEN, (withPreview) =>
             {
                 GameScheduler.Schedule(ShowDelay, () =>
                 {
@@ -346,7 +346,7 @@ namespace Classes.Impl.Levels.UI
                 });
             });
             
-            GameMessenger.AddEventListener("LevelPreviewFinished", () =>
+            GameMessenger.AddEventListener(Level.LevelPreviewFinishedEN, () =>
             {
                 GameScheduler.Schedule(HideDelay, () =>
                 {

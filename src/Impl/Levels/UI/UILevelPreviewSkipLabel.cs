@@ -87,7 +87,7 @@ namespace Classes.Impl.Levels.UI {
 						private void InitializeShowHide () {
 							// The delay gives the preview time to start moving before the hint
 							// appears.
-							GameMessenger.AddEventListener("LevelPreviewStarted", delegate {
+							GameMessenger.AddEventListener(Level.LevelPreviewStartedEN, delegate {
 								GameScheduler.Schedule(ShowDelay, ShowLabel);
 							});
 						}

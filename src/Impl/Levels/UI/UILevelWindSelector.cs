@@ -61,7 +61,7 @@ namespace Classes.Impl.Levels.UI {
 					Hide();
 			};
 			
-			GameMessenger.AddEventListener("LevelLoadingStarted", delegate {
+			GameMessenger.AddEventListener(LevelsController.LevelLoadingStartedEN, delegate {
 				if (IsShown)
 					Hide();
 			});

@@ -19,7 +19,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Add and Remove each create a new delegate for the same method and target. This
             // relies on the messenger comparing delegates by equality rather than by reference.
-            GameMessenger.AddEventListener("GemCollected", new Action<Gem>(OnGemCollected));
+            GameMessenger.AddEventListener(Gem.CollectedEN, new Action<Gem>(OnGemCollected));
             base.StartMission(previousPassedMissions, isNewMission);
         }
 
@@ -29,7 +29,7 @@ namespace Classes.Impl.Missions.Impl
         /// </summary>
         public override void FinishMission()
         {
-            GameMessenger.RemoveEventListener("GemCollected", new Action<Gem>(OnGemCollected));
+            GameMessenger.RemoveEventListener(Gem.CollectedEN, new Action<Gem>(OnGemCollected));
             base.FinishMission();
         }
 

@@ -25,7 +25,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Starting the mission again without finishing it adds a second listener, which makes
             // each explosion count twice.
-            GameMessenger.AddEventListener("ExplosiveExploded", new Action<Explosive>(OnExplosiveExploded));
+            GameMessenger.AddEventListener(Explosive.ExplodedEN, new Action<Explosive>(OnExplosiveExploded));
             base.StartMission(previousPassedMissions, isNewMission);
         }
 
@@ -33,7 +33,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Removal relies on delegate equality, because this delegate is a new instance rather
             // than the one that was added.
-            GameMessenger.RemoveEventListener("ExplosiveExploded", new Action<Explosive>(OnExplosiveExploded));
+            GameMessenger.RemoveEventListener(Explosive.ExplodedEN, new Action<Explosive>(OnExplosiveExploded));
             base.FinishMission();
         }
 

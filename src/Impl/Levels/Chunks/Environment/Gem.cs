@@ -126,12 +126,12 @@ namespace Classes.Impl.Levels.Chunks.Environment
             FillRenderer.color = FluidController.Instance.GetFluidColor();
 
             // Skins
-            GameMessenger.AddEventListener<CustomizationItemBase>("CustomizationItemApplied", OnCustomizationItemApplied);
+            GameMessenger.AddEventListener<CustomizationItemBase>(CustomizationController.ItemAppliedEN, OnCustomizationItemApplied);
         }
 
         private void ShutdownFluidCustomizationInteraction()
         {
-            GameMessenger.RemoveEventListener<CustomizationItemBase>("CustomizationItemApplied", OnCustomizationItemApplied);
+            GameMessenger.RemoveEventListener<CustomizationItemBase>(CustomizationController.ItemAppliedEN, OnCustomizationItemApplied);
         }
 
         #endregion

@@ -37,7 +37,7 @@ namespace Classes.Impl.Levels.Chunks.Environment
         {
             // The lambda cannot be removed later, so the listener stays for the background's whole
             // lifetime.
-            GameMessenger.AddEventListener<bool>("LevelStarted", b => EnableParallax());
+            GameMessenger.AddEventListener<bool>(Level.LevelStartedEN, b => EnableParallax());
         }
 
         private void UpdateParallaxIfNeeded()

@@ -99,14 +99,14 @@ namespace Classes.Impl.Levels.Chunks.Environment
         {
             // Listeners are tied to the enabled state, so disabled items miss flip events sent
             // while they are off.
-            GameMessenger.AddEventListener("LevelBecameUpsideDown", OnLevelBecameUpsideDown);
+            GameMessenger.AddEventListener(Level.LevelBecameUpsideDownEN, OnLevelBecameUpsideDown);
             GameMessenger.AddEventListener<Chunk>(Chunk.ChunkXFlippedEN, OnChunkFlippedByXAxis);
             base.OnEnable();
         }
 
         protected override void OnDisable()
         {
-            GameMessenger.RemoveEventListener("LevelBecameUpsideDown", OnLevelBecameUpsideDown);
+            GameMessenger.RemoveEventListener(Level.LevelBecameUpsideDownEN, OnLevelBecameUpsideDown);
             GameMessenger.RemoveEventListener<Chunk>(Chunk.ChunkXFlippedEN, OnChunkFlippedByXAxis);
 
             base.OnDisable();

@@ -41,18 +41,18 @@ namespace Classes.Impl.Levels.Chunks.Environment.Motion {
                 gameObject.GetOrAddComponent<Rigidbody2D>().bodyType = RigidbodyType2D.Kinematic;
                 gameObject.GetOrAddComponent<Obi.ObiRigidbody2D>();
             }
-            Classes.Core.GameMessenger.AddEventListener("LevelCompleted", StopMotion);
-            Classes.Core.GameMessenger.AddEventListener("LevelFailed", StopMotion);
-            Classes.Core.GameMessenger.AddEventListener("CurrentLevelResumed", ResumeMotion);
+            Classes.Core.GameMessenger.AddEventListener(LevelsController.LevelCompletedEN, StopMotion);
+            Classes.Core.GameMessenger.AddEventListener(LevelsController.LevelFailedEN, StopMotion);
+            Classes.Core.GameMessenger.AddEventListener(LevelsController.CurrentLevelResumedEN, ResumeMotion);
         }
 
         /// <summary>
         /// Listeners are removed so a destroyed item is not called by later level events.
         /// </summary>
         private void OnDestroy() {
-            Classes.Core.GameMessenger.RemoveEventListener("LevelCompleted", StopMotion);
-            Classes.Core.GameMessenger.RemoveEventListener("LevelFailed", StopMotion);
-            Classes.Core.GameMessenger.RemoveEventListener("CurrentLevelResumed", ResumeMotion);
+            Classes.Core.GameMessenger.RemoveEventListener(LevelsController.LevelCompletedEN, StopMotion);
+            Classes.Core.GameMessenger.RemoveEventListener(LevelsController.LevelFailedEN, StopMotion);
+            Classes.Core.GameMessenger.RemoveEventListener(LevelsController.CurrentLevelResumedEN, ResumeMotion);
         }
 
         public void ResumeMotion() {
