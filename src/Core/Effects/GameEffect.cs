@@ -23,7 +23,7 @@ namespace Classes.Core.Effects
 				// on every access.
 				if (tmp == null)
 				{
-					tmp = SingletonBehaviour<GameEffectsBase>.Instance as T;
+					tmp = GameEffectsBase.Instance as T;
 					implementationInstance = tmp;
 				}
 				return tmp;

@@ -24,7 +24,7 @@ namespace Classes.Impl.Ads
         /// </summary>
         public void TryShowSquare()
         {
-            var ads = SingletonBehaviour<AdsController>.Instance;
+            var ads = AdsController.Instance;
 
             if (ads.GameOverSquareAd.ShouldShowInThisGameOver)
             {
@@ -39,7 +39,7 @@ namespace Classes.Impl.Ads
         public void HideSquareIfNeeded()
         {
             // The provider ignores the hide when no square is shown.
-            SingletonBehaviour<AdsController>.Instance.HideSquareAd();
+            AdsController.Instance.HideSquareAd();
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace Classes.Impl.Ads
         /// </summary>
         public void ShowInterstitialIfNeeded(InterstitialShowContext context, Action<bool> onFinished)
         {
-            var unit = SingletonBehaviour<AdsController>.Instance.GameOverInterstitial;
+            var unit = AdsController.Instance.GameOverInterstitial;
 
             if (!unit.ShouldShowInThisGameOver)
             {
@@ -69,7 +69,7 @@ namespace Classes.Impl.Ads
 
         public void RemoveAds()
         {
-            SingletonBehaviour<InAppController>.Instance.PurchaseNoAds();
+            InAppController.Instance.PurchaseNoAds();
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Classes.Impl.Ads
         /// </summary>
         private void RemoveAdsIfNoAdsOwned()
         {
-            if (SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased && !Advertising.IsAdRemoved())
+            if (InAppController.Instance.IsNoAdsProductPurchased && !Advertising.IsAdRemoved())
             {
                 Advertising.RemoveAds();
             }
@@ -85,7 +85,7 @@ namespace Classes.Impl.Ads
 
         private void OnPurchaseFinished(IAPProduct product, bool successful)
         {
-            if (successful && product.Name == SingletonBehaviour<InAppController>.Instance.NoAdsProductName && !Advertising.IsAdRemoved())
+            if (successful && product.Name == InAppController.Instance.NoAdsProductName && !Advertising.IsAdRemoved())
             {
                 Advertising.RemoveAds();
             }

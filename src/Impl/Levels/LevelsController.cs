@@ -365,7 +365,7 @@ namespace Classes.Impl.Levels
             this.CurrentLevel.DeactivateLevel();
             GameMessenger.Broadcast(LevelsController.LevelFailedEN);
 
-            SingletonBehaviour<AdsController>.Instance.CurrentGameOverNumber++;
+            AdsController.Instance.CurrentGameOverNumber++;
             UILevelPopupController.Instance.Show(UILevelPopupContentType.Menu, UILevelMenuPopup.LevelMenuContext.GameOver);
         }
 

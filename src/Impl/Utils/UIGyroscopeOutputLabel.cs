@@ -1,4 +1,3 @@
-using Classes.Core;
 using Classes.Core.Utils.Extensions;
 using Classes.Impl.Fluid;
 using System.Text;
@@ -46,13 +45,13 @@ namespace Classes.Impl.Utils
             {
                 // When gyroscope wind is supported, the controller's fake rotation is displayed
                 // instead of the raw attitude angle.
-                if (SingletonBehaviour<FluidController>.Instance.IsGyroscopeWindForceSupported == false)
+                if (FluidController.Instance.IsGyroscopeWindForceSupported == false)
                 {
                     RotationVisualization.transform.SetRotationZ(Input.gyro.attitude.eulerAngles.z);
                 }
                 else
                 {
-                    RotationVisualization.transform.SetRotationZ(SingletonBehaviour<FluidController>.Instance.FakeFluidWindGyroscopeRotation);
+                    RotationVisualization.transform.SetRotationZ(FluidController.Instance.FakeFluidWindGyroscopeRotation);
                 }
             }
         }

@@ -166,7 +166,7 @@ namespace Classes.Impl.Voxels
 
                 // Only the camera's local X is overwritten, so shake cannot drift; StopDiggingFX
                 // returns X to 0.
-                GameState<GameplayController>.Instance.Camera.transform.localPosition = GameState<GameplayController>.Instance.Camera.transform.localPosition.WithX(shakeX);
+                GameplayController.Instance.Camera.transform.localPosition = GameplayController.Instance.Camera.transform.localPosition.WithX(shakeX);
             }
 
             if (IsDiggingTapticSupported)
@@ -188,7 +188,7 @@ namespace Classes.Impl.Voxels
 
             if (IsDiggingShakeSupported)
             {
-                GameState<GameplayController>.Instance.Camera.transform.localPosition = GameState<GameplayController>.Instance.Camera.transform.localPosition.WithX(0.0f);
+                GameplayController.Instance.Camera.transform.localPosition = GameplayController.Instance.Camera.transform.localPosition.WithX(0.0f);
             }
 
             if (DiggingParticleFx != null)

@@ -52,17 +52,17 @@ namespace Classes.Core.External.Ads
 				{
 					// A purchased no-ads product wins over every other check, including the editor
 					// one.
-					if (SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased)
+					if (InAppController.Instance.IsNoAdsProductPurchased)
 					    return false;
 					
 					if (Application.isEditor)
 						return true;
 					
 					if (Type == GameOverAdUnitType.Interstitial)
-						return SingletonBehaviour<AdsController>.Instance.IsInterstitialAvailable();
+						return AdsController.Instance.IsInterstitialAvailable();
 
 					if (Type == GameOverAdUnitType.Square)
-						return SingletonBehaviour<AdsController>.Instance.IsSquareAdAvailable();
+						return AdsController.Instance.IsSquareAdAvailable();
 
 					return false;
 				}
@@ -77,8 +77,8 @@ namespace Classes.Core.External.Ads
 				get
 				{
 					return (IsAvailable && (
-						SingletonBehaviour<AdsController>.Instance.CurrentGameOverNumber > InitialSkipGameOvers) &&
-						(SingletonBehaviour<AdsController>.Instance.CurrentGameOverNumber - PreviousShowGameOverNumber >= ShowGameOversInterval)
+						AdsController.Instance.CurrentGameOverNumber > InitialSkipGameOvers) &&
+						(AdsController.Instance.CurrentGameOverNumber - PreviousShowGameOverNumber >= ShowGameOversInterval)
 					    );
 				}
 			}
@@ -97,13 +97,13 @@ namespace Classes.Core.External.Ads
 
 				// Recorded before the provider call, so the interval counts from this game-over
 				// even if the provider shows nothing.
-				PreviousShowGameOverNumber = SingletonBehaviour<AdsController>.Instance.CurrentGameOverNumber;
+				PreviousShowGameOverNumber = AdsController.Instance.CurrentGameOverNumber;
 
 				if (Type == GameOverAdUnitType.Interstitial)
-					SingletonBehaviour<AdsController>.Instance.ShowInterstitial();
+					AdsController.Instance.ShowInterstitial();
 
 				if (Type == GameOverAdUnitType.Square)
-					SingletonBehaviour<AdsController>.Instance.ShowSquareAd();
+					AdsController.Instance.ShowSquareAd();
 			}
 		}
 
@@ -137,7 +137,7 @@ namespace Classes.Core.External.Ads
 	    
 		public void ShowInterstitial()
 		{
-			if (SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased)
+			if (InAppController.Instance.IsNoAdsProductPurchased)
 				return;
 		    
 			NetworkAdsProvider.ShowInterstitial();
@@ -145,7 +145,7 @@ namespace Classes.Core.External.Ads
 
 		public void ShowBanner()
 		{
-			if (SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased)
+			if (InAppController.Instance.IsNoAdsProductPurchased)
 				return;
 			
 			NetworkAdsProvider.LoadBanner();
@@ -160,7 +160,7 @@ namespace Classes.Core.External.Ads
 			if (isBannerShowCalled)
 				return;
 			
-			if (SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased)
+			if (InAppController.Instance.IsNoAdsProductPurchased)
 				return;
 			
 			isBannerShowCalled = true;
@@ -283,7 +283,7 @@ namespace Classes.Core.External.Ads
 		{
 			Debug.Log("OnNetworkRewardedVideoCompleted");
 
-			SingletonBehaviour<SoundController>.Instance.InvalidateMuteState();
+			SoundController.Instance.InvalidateMuteState();
 
 			if (finished)
 				GameMessenger.Broadcast(RewardedVideoCompletedEN); 
@@ -295,7 +295,7 @@ namespace Classes.Core.External.Ads
 		/// </summary>
 		void iPhoneXBannerPanelOnBannerHided()
 		{
-			if (!SingletonBehaviour<IPhoneXDetection>.Instance.IsPlayingOnIPhoneX)
+			if (!IPhoneXDetection.Instance.IsPlayingOnIPhoneX)
 				return;
 			
 			UIIPhoneXBannerPanel.gameObject.SetActive(false);
@@ -303,7 +303,7 @@ namespace Classes.Core.External.Ads
 
 		void iPhoneXBannerPanelOnBannerShown()
 		{
-			if (!SingletonBehaviour<IPhoneXDetection>.Instance.IsPlayingOnIPhoneX)
+			if (!IPhoneXDetection.Instance.IsPlayingOnIPhoneX)
 				return;
 
 			UIIPhoneXBannerPanel.gameObject.SetActive(true);
@@ -329,7 +329,7 @@ namespace Classes.Core.External.Ads
 			SetupProviders();
 
 			// The startup interstitial is requested only for players without the no-ads product.
-			if (!SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased)
+			if (!InAppController.Instance.IsNoAdsProductPurchased)
 			{
 				KetchappAdsProvider.FetchAndShowInterstitial();
 			}

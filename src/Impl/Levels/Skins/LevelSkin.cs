@@ -1,6 +1,5 @@
 namespace  Classes.Impl.Levels.Skins {
 	using UnityEngine;
-	using Classes.Core;
 	using Classes.Core.States;
 	
 	public class LevelSkin : MonoBehaviour {
@@ -24,19 +23,19 @@ namespace  Classes.Impl.Levels.Skins {
 		
 		public void Apply(Material sandMaterial, Material rockMaterial){
 			// The camera background colour is global, so the last skin applied sets it.
-			GameState<GameplayController>.Instance.Camera.backgroundColor = BackgroundColor;
+			GameplayController.Instance.Camera.backgroundColor = BackgroundColor;
 			
 			//sand:
 				sandMaterial.SetColor("_MainColor", SandColor);
 				// A skin without its own texture falls back to the controller's defaults.
-				sandMaterial.SetTexture ("_LayoutTexture", SandTexture != null ? SandTexture : SingletonBehaviour<LevelSkinsController>.Instance.DefaultSandTexture);
+				sandMaterial.SetTexture ("_LayoutTexture", SandTexture != null ? SandTexture : LevelSkinsController.Instance.DefaultSandTexture);
 			
 			
 			//rock:
 				rockMaterial.SetTextureScale("_LayoutTexture", new Vector2(RockTextureScale, RockTextureScale));
 				rockMaterial.SetFloat("_LayoutTexturePower", RockLayoutPower);
 				rockMaterial.SetColor("_MainColor", RockColor);
-				rockMaterial.SetTexture("_LayoutTexture", RockTexture != null ? RockTexture : SingletonBehaviour<LevelSkinsController>.Instance.DefaultRockTexture);
+				rockMaterial.SetTexture("_LayoutTexture", RockTexture != null ? RockTexture : LevelSkinsController.Instance.DefaultRockTexture);
 			
 		}
 		

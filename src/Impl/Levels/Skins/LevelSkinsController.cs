@@ -51,7 +51,7 @@ namespace Classes.Impl.Levels.Skins {
 							}
 							
 							public void UpdateCurrentLevelSkin(){
-								ApplySkin(GetSkinForLevel(SingletonBehaviour<LevelsController>.Instance.CurrentLevelNumber));
+								ApplySkin(GetSkinForLevel(LevelsController.Instance.CurrentLevelNumber));
 							}
 							
 							public Texture DefaultRockTexture;

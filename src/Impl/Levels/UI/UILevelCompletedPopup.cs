@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Classes.Core;
 using Classes.Core.Effects;
 using Classes.Core.External.Social;
 using Classes.Impl.Levels;
@@ -35,19 +34,19 @@ namespace Classes.Impl.Levels.UI
             completedLevel = (int) model;
             
             LevelCompletedLabel.text = "LEVEL " + (int)model + " COMPLETED";
-            LevelCompletedRewardLabel.text = "+" + SingletonBehaviour<LevelsController>.Instance.LevelCompletedReward;
+            LevelCompletedRewardLabel.text = "+" + LevelsController.Instance.LevelCompletedReward;
         }
 
         public void OnCustomizeClick()
         {
             GameEffectsBase.GetEffectInstanceInInstance<TapticEffect>().TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactMedium);
             
-            SingletonBehaviour<OverlayWindowsController>.Instance.ShowWindow(OverlayWindowType.Shop, OverlayWindowTranslationSource.LevelCompletedPopup);
+            OverlayWindowsController.Instance.ShowWindow(OverlayWindowType.Shop, OverlayWindowTranslationSource.LevelCompletedPopup);
         }
 
         public void OnShareClick()
         {
-            SingletonBehaviour<ShareController>.Instance.ShareScoreWithScreenshot(completedLevel);
+            ShareController.Instance.ShareScoreWithScreenshot(completedLevel);
         }
 
         /// <summary>
@@ -66,9 +65,9 @@ namespace Classes.Impl.Levels.UI
             
             // The popup is hidden without animation inside the loading callback, so it disappears
             // behind the loading screen.
-            SingletonBehaviour<LevelsController>.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
+            LevelsController.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
             {
-                SingletonBehaviour<UILevelPopupController>.Instance.HideWithoutAnimation();
+                UILevelPopupController.Instance.HideWithoutAnimation();
             }, false);
         }
     }

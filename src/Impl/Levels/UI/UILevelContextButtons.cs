@@ -76,8 +76,8 @@ namespace Classes.Impl.Levels.UI
             {
                 // Only reappear when a popup closes over a running level, not over a finished or
                 // not-yet-active one.
-                if (SingletonBehaviour<LevelsController>.Instance.CurrentLevel != null &&
-                    SingletonBehaviour<LevelsController>.Instance.CurrentLevel.IsLevelActivated)
+                if (LevelsController.Instance.CurrentLevel != null &&
+                    LevelsController.Instance.CurrentLevel.IsLevelActivated)
                 {
                     Show();
                 }
@@ -86,22 +86,22 @@ namespace Classes.Impl.Levels.UI
 
         public void OnMenuClick()
         {
-            SingletonBehaviour<UILevelPopupController>.Instance.Show(UILevelPopupContentType.Menu, UILevelMenuPopup.LevelMenuContext.Pause);
+            UILevelPopupController.Instance.Show(UILevelPopupContentType.Menu, UILevelMenuPopup.LevelMenuContext.Pause);
         }
 
         public void OnRestartClick()
         {
             // The current score is submitted and reset during the loading screen, so a restart
             // ends the current score run.
-            SingletonBehaviour<LevelsController>.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
+            LevelsController.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
             {
-                SingletonBehaviour<ScoreController>.Instance.SubmitAndResetCurrentScore();
+                ScoreController.Instance.SubmitAndResetCurrentScore();
             }, true);
         }
 
         public void OnWindClick()
         {
-            SingletonBehaviour<UILevelWindSelector>.Instance.Show();
+            UILevelWindSelector.Instance.Show();
         }
         
         

@@ -153,10 +153,10 @@ namespace Classes.Impl.Levels.UI
         {
             // Stored values are zero-based, so one is added for display; attempt 0 shows as
             // "ATTEMPT 1".
-            SetupInnerContent(SingletonBehaviour<LevelsController>.Instance.CurrentLevelNumber + 1,
-                SingletonBehaviour<LevelsController>.Instance.CurrentLevelAttemptsAmount + 1,
-                SingletonBehaviour<ScoreController>.Instance.CurrentScore,
-                SingletonBehaviour<ScoreController>.Instance.BestScore,
+            SetupInnerContent(LevelsController.Instance.CurrentLevelNumber + 1,
+                LevelsController.Instance.CurrentLevelAttemptsAmount + 1,
+                ScoreController.Instance.CurrentScore,
+                ScoreController.Instance.BestScore,
                 payload);
         }
         
@@ -323,7 +323,7 @@ namespace Classes.Impl.Levels.UI
 
             GameMessenger.AddEventListener(UILevelPopupController.ShowEN, () =>
             {
-                var popupContent = SingletonBehaviour<UILevelPopupController>.Instance.CurrentActiveContent;
+                var popupContent = UILevelPopupController.Instance.CurrentActiveContent;
                 
                 if (popupContent != null && popupContent.ShouldShowUIInfoPanel)
                 {

@@ -62,7 +62,7 @@ namespace Classes.Impl.Levels.UI
                 UIRemoveAdsButton.gameObject.SetActive(false);
             }
 
-            CurrentRWContext = SingletonBehaviour<LevelsController>.Instance.GetRWShowContextForCurrentLevel();
+            CurrentRWContext = LevelsController.Instance.GetRWShowContextForCurrentLevel();
             // Revive is only offered on game over; during pause it is suppressed.
             if (CurrentRWContext == RWShowContext.Revive && CurrentContext == LevelMenuContext.Pause)
             {
@@ -92,15 +92,15 @@ namespace Classes.Impl.Levels.UI
             // Try to show an interstitial
             GameAdsController.Instance.ShowInterstitialIfNeeded(GameAdsController.InterstitialShowContext.GameOver, isShown =>
             {
-                SingletonBehaviour<LevelsController>.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
+                LevelsController.Instance.CreateAndStartCurrentLevelWithLoadingScreen(true, () =>
                 {
                     // Only game over ends the score run; resuming from pause keeps the score.
                     if (CurrentContext == LevelMenuContext.GameOver)
                     {
-                        SingletonBehaviour<ScoreController>.Instance.SubmitAndResetCurrentScore();
+                        ScoreController.Instance.SubmitAndResetCurrentScore();
                     }
                     
-                    SingletonBehaviour<UILevelPopupController>.Instance.HideWithoutAnimation();
+                    UILevelPopupController.Instance.HideWithoutAnimation();
                 }, true);
             });
         
@@ -122,15 +122,15 @@ namespace Classes.Impl.Levels.UI
             // In the Revive context this button resumes the level instead of skipping it.
             if (CurrentRWContext == RWShowContext.Skip)
             {
-                SingletonBehaviour<LevelsController>.Instance.SkipCurrentLevel(() =>
+                LevelsController.Instance.SkipCurrentLevel(() =>
                 {
-                    SingletonBehaviour<UILevelPopupController>.Instance.HideWithoutAnimation();
+                    UILevelPopupController.Instance.HideWithoutAnimation();
                 });
             }
             else
             {
-                SingletonBehaviour<UILevelPopupController>.Instance.Hide();
-                SingletonBehaviour<LevelsController>.Instance.ResumeCurrentLevel();
+                UILevelPopupController.Instance.Hide();
+                LevelsController.Instance.ResumeCurrentLevel();
             }
         }
 
@@ -139,14 +139,14 @@ namespace Classes.Impl.Levels.UI
             GameAdsController.Instance.HideSquareIfNeeded();
             GameEffectsBase.GetEffectInstanceInInstance<TapticEffect>().TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactMedium);
             
-            SingletonBehaviour<OverlayWindowsController>.Instance.ShowWindow(OverlayWindowType.Shop, CurrentContext == LevelMenuContext.GameOver ? OverlayWindowTranslationSource.LevelCompletedPopup : OverlayWindowTranslationSource.External);
+            OverlayWindowsController.Instance.ShowWindow(OverlayWindowType.Shop, CurrentContext == LevelMenuContext.GameOver ? OverlayWindowTranslationSource.LevelCompletedPopup : OverlayWindowTranslationSource.External);
         }
         
         public void OnRateClick()
         {
             GameEffectsBase.GetEffectInstanceInInstance<TapticEffect>().TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactMedium);
             
-            SingletonBehaviour<RedirectController>.Instance.Redirect(RedirectType.RatingPage, "UILevelMenuPopup");
+            RedirectController.Instance.Redirect(RedirectType.RatingPage, "UILevelMenuPopup");
         }
 
         public void OnRemoveAdsClick()
@@ -167,7 +167,7 @@ namespace Classes.Impl.Levels.UI
             
             // Falls back to level 1 when no level is loaded.
             var levelNumber = Level.Current != null ? Level.Current.Metadata.Number : 1;
-            SingletonBehaviour<ShareController>.Instance.ShareScoreWithScreenshot(levelNumber);
+            ShareController.Instance.ShareScoreWithScreenshot(levelNumber);
         }
 
         public void OnSettingsClick()
@@ -175,7 +175,7 @@ namespace Classes.Impl.Levels.UI
             GameAdsController.Instance.HideSquareIfNeeded();
             GameEffectsBase.GetEffectInstanceInInstance<TapticEffect>().TriggerFeedback(iOSHapticFeedback.iOSFeedbackType.ImpactMedium);
             
-            SingletonBehaviour<OverlayWindowsController>.Instance.ShowWindow(OverlayWindowType.Settings, CurrentContext == LevelMenuContext.GameOver ? OverlayWindowTranslationSource.LevelCompletedPopup : OverlayWindowTranslationSource.External);
+            OverlayWindowsController.Instance.ShowWindow(OverlayWindowType.Settings, CurrentContext == LevelMenuContext.GameOver ? OverlayWindowTranslationSource.LevelCompletedPopup : OverlayWindowTranslationSource.External);
         }
 
         public override UILevelPopupContentType Type => UILevelPopupContentType.Menu;

@@ -3,7 +3,6 @@ namespace Classes.Impl.Levels.UI {
 	using System;
 	using Classes.Core.Utils.Extensions;
 	using Classes.Core.Sound;
-	using Classes.Core;
 	using UnityEngine.UI;
 	using DG.Tweening;
 	
@@ -28,7 +27,7 @@ namespace Classes.Impl.Levels.UI {
 							/// </summary>
 							public virtual SoundData ShowSound {
 								get {
-									return SingletonBehaviour<UILevelPopupController>.Instance.ShowMotion.Sound;
+									return UILevelPopupController.Instance.ShowMotion.Sound;
 								}
 							}
 							
@@ -39,7 +38,7 @@ namespace Classes.Impl.Levels.UI {
 							/// </summary>
 							public virtual SoundData HideSound {
 								get {
-									return SingletonBehaviour<UILevelPopupController>.Instance.HideMotion.Sound;
+									return UILevelPopupController.Instance.HideMotion.Sound;
 								}
 							}
 							

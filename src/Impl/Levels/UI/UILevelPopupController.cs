@@ -137,7 +137,7 @@ namespace Classes.Impl.Levels.UI {
 								Background.color = Background.color.WithAlpha(alphaFrom);
 								Background.DOFade(alphaTo, time).SetUpdate(true);
 								
-								SingletonBehaviour<SoundController>.Instance.Play(motionSound);
+								SoundController.Instance.Play(motionSound);
 								
 								
 								//Scale popup to scaleFrom and animate it to scaleTo:
@@ -177,7 +177,7 @@ namespace Classes.Impl.Levels.UI {
 								GemsAmountLabel.transform.DOScale(1, 0.3f).SetEase(Ease.OutBack).SetUpdate(true);
 								// Gameplay is paused before the ShowEN broadcast, so listeners
 								// already see the game paused.
-								GameState<GameplayController>.Instance.PauseGameplay();
+								GameplayController.Instance.PauseGameplay();
 								TapticEffect.Trigger(iOSHapticFeedback.iOSFeedbackType.ImpactMedium, false);
 								
 								GameMessenger.Broadcast(ShowEN);
@@ -201,7 +201,7 @@ namespace Classes.Impl.Levels.UI {
 								Background.gameObject.SetActive(false);
 								
 								CurrentActiveContent = null;
-								GameState<GameplayController>.Instance.ResumeGameplay();
+								GameplayController.Instance.ResumeGameplay();
 								
 								GameMessenger.Broadcast(HideEN);
 							}
@@ -227,7 +227,7 @@ namespace Classes.Impl.Levels.UI {
 								StartMotion(defaultPopupScale, 0, defaultBackgroundAlpha, 0, HideMotion, c == null ? null : c.HideSound, true, onComplete);
 								
 								CurrentActiveContent = null;
-								GameState<GameplayController>.Instance.ResumeGameplay();
+								GameplayController.Instance.ResumeGameplay();
 								
 								GameMessenger.Broadcast(HideEN);
 							}

@@ -63,7 +63,7 @@ namespace Classes.Impl.Levels.UI {
 						
 						
 						private void UpdateShowHide () {
-							var currentLevel = SingletonBehaviour<LevelsController>.Instance.CurrentLevel;
+							var currentLevel = LevelsController.Instance.CurrentLevel;
 							
 							if (currentLevel == null || currentLevel.Metadata.HasTutorial)
 								return;
@@ -111,7 +111,7 @@ namespace Classes.Impl.Levels.UI {
 						}
 
 					private void OnDoubleTap (Gesture g) {
-						var level = SingletonBehaviour<LevelsController>.Instance.CurrentLevel;
+						var level = LevelsController.Instance.CurrentLevel;
 						if (level == null)
 							return;
 						

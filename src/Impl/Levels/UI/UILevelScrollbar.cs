@@ -34,10 +34,10 @@ namespace Classes.Impl.Levels.UI {
 								/// </summary>
 					public bool IsUpsideDown {
 						get {
-							if (SingletonBehaviour<LevelsController>.Instance.CurrentLevel == null)
+							if (LevelsController.Instance.CurrentLevel == null)
 								return false;
 								
-							return SingletonBehaviour<LevelsController>.Instance.CurrentLevel.IsUpsideDownLevel;
+							return LevelsController.Instance.CurrentLevel.IsUpsideDownLevel;
 						}
 					}
 						
@@ -142,7 +142,7 @@ namespace Classes.Impl.Levels.UI {
 																	/// с размером level
 																	/// </summary>
 						public void Setup(){
-							var l = SingletonBehaviour<LevelsController>.Instance.CurrentLevel;
+							var l = LevelsController.Instance.CurrentLevel;
 							if (l == null){
 								Debug.Log("Scrollbar.Setup(): level == null");
 								return;
@@ -172,11 +172,11 @@ namespace Classes.Impl.Levels.UI {
 							if (CurrentBehaviour != LevelScrollbarBehaviour.ControlLevelDepth)
 								return;
 							
-							if (SingletonBehaviour<LevelsController>.Instance.CurrentLevel == null)
+							if (LevelsController.Instance.CurrentLevel == null)
 								return;
 							
 							//применяем изменения глубины к аквариуму:
-							SingletonBehaviour<LevelsController>.Instance.CurrentLevel.OnLevelScrollbarValueChanged(GetDepthFromValue(v));
+							LevelsController.Instance.CurrentLevel.OnLevelScrollbarValueChanged(GetDepthFromValue(v));
 						}
 						
 						private void InitializeUnityScrollbarInteraction () {
@@ -192,8 +192,8 @@ namespace Classes.Impl.Levels.UI {
 
 						private void Update () {
 							if (CurrentBehaviour == LevelScrollbarBehaviour.SyncWithLevelDepth) {
-								if (SingletonBehaviour<LevelsController>.Instance.CurrentLevel != null) {
-									UIScrollbar.value = GetValueFromDepth(SingletonBehaviour<LevelsController>.Instance.CurrentLevel.CurrentCameraDepth);
+								if (LevelsController.Instance.CurrentLevel != null) {
+									UIScrollbar.value = GetValueFromDepth(LevelsController.Instance.CurrentLevel.CurrentCameraDepth);
 								}
 							}
 						}

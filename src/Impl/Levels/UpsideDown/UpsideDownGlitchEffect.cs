@@ -92,7 +92,7 @@ namespace Classes.Impl.Levels.UpsideDown
             {
                 // A negative orthographic size renders the view upside down. Abs keeps the value
                 // negative on repeat calls instead of flipping it back.
-                GameState<GameplayController>.Instance.Camera.orthographicSize = -Mathf.Abs(GameState<GameplayController>.Instance.Camera.orthographicSize);
+                GameplayController.Instance.Camera.orthographicSize = -Mathf.Abs(GameplayController.Instance.Camera.orthographicSize);
                 
                 cameraFlipped?.Invoke();
             }, () =>

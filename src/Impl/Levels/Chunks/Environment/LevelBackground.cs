@@ -26,11 +26,11 @@ namespace Classes.Impl.Levels.Chunks.Environment
         {
             IsParallaxActive = true;
 
-            previousCameraPosition = GameState<GameplayController>.Instance.Camera.transform.GetPositionY();
+            previousCameraPosition = GameplayController.Instance.Camera.transform.GetPositionY();
 
             // Snaps the background to the camera height, so parallax starts from an aligned
             // position.
-            transform.SetPositionY(GameState<GameplayController>.Instance.Camera.transform.GetPositionY());
+            transform.SetPositionY(GameplayController.Instance.Camera.transform.GetPositionY());
         }
 
         private void InitializeParallax()
@@ -47,7 +47,7 @@ namespace Classes.Impl.Levels.Chunks.Environment
                 return;
             }
 
-            float newPos = GameState<GameplayController>.Instance.Camera.transform.GetPositionY();
+            float newPos = GameplayController.Instance.Camera.transform.GetPositionY();
             float position = (previousCameraPosition - newPos) * ParallaxVelocity;
             transform.Translate(0f, position, 0f);
 

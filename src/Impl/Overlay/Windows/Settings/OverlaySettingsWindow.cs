@@ -1,4 +1,3 @@
-using Classes.Core;
 using Classes.Core.Effects;
 using Classes.Core.External.InApp;
 using Classes.Core.Sound;
@@ -27,7 +26,7 @@ namespace Classes.Impl.Overlay.Windows.Settings
         {
             HapticsLabel.text = "HAPTICS: " + (Taptic.IsTapticEnabled ? "ON" : "OFF");
             SoundLabel.text = "SOUND: " + (SoundController.Instance.IsMuted ? "OFF" : "ON");
-            RestorePurchasesButton.SetActive(!SingletonBehaviour<InAppController>.Instance.IsAutoRestoreSupports);
+            RestorePurchasesButton.SetActive(!InAppController.Instance.IsAutoRestoreSupports);
         }
 
         public void OnHapticsClick()
@@ -45,7 +44,7 @@ namespace Classes.Impl.Overlay.Windows.Settings
 
         public void OnRestorePurchasesClick()
         {
-            SingletonBehaviour<InAppController>.Instance.Restore();
+            InAppController.Instance.Restore();
         }
 
         public override void OnShow()

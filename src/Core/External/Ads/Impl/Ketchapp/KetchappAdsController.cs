@@ -24,7 +24,7 @@ namespace Classes.Core.External.Ads.Impl.Ketchapp
 
 		public bool IsInterstitialAndSquareAdsEnabled()
 		{
-			return !SingletonBehaviour<InAppController>.Instance.IsNoAdsProductPurchased;
+			return !InAppController.Instance.IsNoAdsProductPurchased;
 		}
 
 		public void OnInterstitielLoaded(string payload)
@@ -50,7 +50,7 @@ namespace Classes.Core.External.Ads.Impl.Ketchapp
 				InterstitielClosedCallback();
 
 			// Audio resumes through InvalidateMuteState so the player's mute setting still holds.
-			SingletonBehaviour<SoundController>.Instance.InvalidateMuteState();
+			SoundController.Instance.InvalidateMuteState();
 		}
 
 		public void OnSquareAdLoaded(string payload)

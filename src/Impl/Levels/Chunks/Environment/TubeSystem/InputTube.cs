@@ -30,7 +30,7 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
                     GameEffectsBase.GetEffectInstanceInInstance<BlinkEffect>().Play(Blink);
                 }
                 if (SoundEffectEnabled) {
-                    SingletonBehaviour<SoundController>.Instance.Play(Sound);
+                    SoundController.Instance.Play(Sound);
                 }
                 if (TapticEffectEnabled) {
                     GameEffectsBase.GetEffectInstanceInInstance<TapticEffect>().TriggerFeedback(TapticType, false);
@@ -47,7 +47,7 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
                 // When relative, TargetFluidInside is a percentage of the active preset's emitter
                 // size: 30 with 120 particles gives (int)(120 * 0.3) = 36. The cast truncates, so
                 // a small percentage can yield 0.
-                return !RelativeTargetFluidsInside ? TargetFluidInside : (int)(SingletonBehaviour<FluidController>.Instance.ActiveQualityPreset.NumFluidsInEmitter * (TargetFluidInside / 100.0f));
+                return !RelativeTargetFluidsInside ? TargetFluidInside : (int)(FluidController.Instance.ActiveQualityPreset.NumFluidsInEmitter * (TargetFluidInside / 100.0f));
             }
         }
 
@@ -91,7 +91,7 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
         /// broadcast. It runs once per transition from unfilled to filled.
         /// </summary>
         public virtual void OnTubeFilled() {
-            SingletonBehaviour<ScoreController>.Instance.IncrementScore(FilledScoreIncrementAmount,true);
+            ScoreController.Instance.IncrementScore(FilledScoreIncrementAmount,true);
             FillEffects.PlayEffects();
 
             if (HideAndDestroyWhenFilled) {
@@ -170,7 +170,7 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
         protected override void UpdateFluidSound() {
             // The sound stops once filled, or whenever a current level exists but is not
             // activated.
-            if (IsFilled && StopFluidSoundWhenFilled || (SingletonBehaviour<LevelsController>.Instance.CurrentLevel != null && !SingletonBehaviour<LevelsController>.Instance.CurrentLevel.IsLevelActivated)) {
+            if (IsFilled && StopFluidSoundWhenFilled || (LevelsController.Instance.CurrentLevel != null && !LevelsController.Instance.CurrentLevel.IsLevelActivated)) {
                 if (IsFluidSoundPlaying) {
                     StopFluidSound();
                 }
