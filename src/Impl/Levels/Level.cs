@@ -251,8 +251,8 @@ namespace Classes.Impl.Levels
 
                 chunkIndex = Mathf.Abs(chunkIndex);
 
-                var chunkPrefab = ((Component) LevelsController.Instance.ChunksPrefabs[chunkIndex]).gameObject;
-                var chunkObj = (GameObject) UnityEngine.Object.Instantiate(chunkPrefab);
+                var chunkPrefab = LevelsController.Instance.ChunksPrefabs[chunkIndex].gameObject;
+                var chunkObj = UnityEngine.Object.Instantiate(chunkPrefab);
 
                 Chunk chunk = chunkObj.GetComponent<Chunk>();
                 chunk.transform.parent = this.transform;
@@ -507,7 +507,7 @@ namespace Classes.Impl.Levels
 
         public void StartLevelPreview(Action onComplete)
         {
-            this.CurrentCameraDepth = 1F;
+            this.CurrentCameraDepth = 1f;
 
             if (!this.ShouldShowUpsideDownGlitchBeforePreview)
             {
@@ -624,7 +624,7 @@ namespace Classes.Impl.Levels
                 if (previousStateActive && !currentStateActive)
                     chunk.gameObject.SetActive(false);
 
-                else if (!previousStateActive & currentStateActive)
+                else if (!previousStateActive && currentStateActive)
                     chunk.gameObject.SetActive(true);
             }
         }

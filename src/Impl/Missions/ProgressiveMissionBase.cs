@@ -39,8 +39,7 @@ namespace Classes.Impl.Missions
 
         protected void IncrementCurrentAmountAndCheckIfFinished()
         {
-            int previousAmount = CurrentAmount;
-            CurrentAmount = previousAmount + 1;
+            CurrentAmount++;
 
             // Uses >= so a counter restored above a lower target still finishes. Any further
             // increments after finishing call FinishMission again, which pays again.

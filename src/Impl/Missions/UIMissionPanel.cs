@@ -122,7 +122,7 @@ namespace Classes.Impl.Missions
             Root.transform.DOScale(0f, .2f).SetUpdate(true);
         }
 
-        private Classes.Core.DelayedEvent showDelayedEvent;
+        private DelayedEvent showDelayedEvent;
 
         public void ShowDelayed(float d)
         {

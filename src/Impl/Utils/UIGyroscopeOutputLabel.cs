@@ -45,7 +45,7 @@ namespace Classes.Impl.Utils
             {
                 // When gyroscope wind is supported, the controller's fake rotation is displayed
                 // instead of the raw attitude angle.
-                if (FluidController.Instance.IsGyroscopeWindForceSupported == false)
+                if (!FluidController.Instance.IsGyroscopeWindForceSupported)
                 {
                     RotationVisualization.transform.SetRotationZ(Input.gyro.attitude.eulerAngles.z);
                 }

@@ -44,7 +44,6 @@ namespace Classes.Impl.Voxels
         public List<Voxel> CreateSerializedData()
         {
             var serializedVoxels = new List<Voxel>();
-            serializedVoxels.Clear();
             foreach (var chunk in VoxelMap.chunks)
             {
                 foreach (var voxel in chunk.voxels)

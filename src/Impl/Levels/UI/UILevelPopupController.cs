@@ -142,7 +142,7 @@ namespace Classes.Impl.Levels.UI {
 								
 								//Scale popup to scaleFrom and animate it to scaleTo:
 								Popup.transform.localScale = new Vector3(scaleFrom, scaleFrom, scaleFrom);
-									var t = Popup.transform.DOScale(scaleTo, time)
+									Popup.transform.DOScale(scaleTo, time)
 														.SetEase(scaleEase)
 														.SetUpdate(true)
 														.OnComplete(() => {

@@ -78,7 +78,7 @@ namespace Classes.Impl.Levels.UI {
 								}
 							}
 							if (IsShown) {
-								if (currentLevel.IsPreviewingLevel == false)
+								if (!currentLevel.IsPreviewingLevel)
 									HideLabel();
 							}
 						}

@@ -1,6 +1,5 @@
 using Classes.Core;
 using Classes.Impl.Levels.Chunks.Environment;
-using System;
 using UnityEngine;
 
 namespace Classes.Impl.Missions.Impl
@@ -19,7 +18,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Add and Remove each create a new delegate for the same method and target. This
             // relies on the messenger comparing delegates by equality rather than by reference.
-            GameMessenger.AddEventListener(Gem.CollectedEN, new Action<Gem>(OnGemCollected));
+            GameMessenger.AddEventListener<Gem>(Gem.CollectedEN, OnGemCollected);
             base.StartMission(previousPassedMissions, isNewMission);
         }
 
@@ -29,7 +28,7 @@ namespace Classes.Impl.Missions.Impl
         /// </summary>
         public override void FinishMission()
         {
-            GameMessenger.RemoveEventListener(Gem.CollectedEN, new Action<Gem>(OnGemCollected));
+            GameMessenger.RemoveEventListener<Gem>(Gem.CollectedEN, OnGemCollected);
             base.FinishMission();
         }
 

@@ -1,6 +1,5 @@
 using Classes.Core;
 using Classes.Impl.Levels.Chunks.Environment;
-using System;
 using UnityEngine;
 
 namespace Classes.Impl.Missions.Impl
@@ -25,7 +24,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Starting the mission again without finishing it adds a second listener, which makes
             // each explosion count twice.
-            GameMessenger.AddEventListener(Explosive.ExplodedEN, new Action<Explosive>(OnExplosiveExploded));
+            GameMessenger.AddEventListener<Explosive>(Explosive.ExplodedEN, OnExplosiveExploded);
             base.StartMission(previousPassedMissions, isNewMission);
         }
 
@@ -33,7 +32,7 @@ namespace Classes.Impl.Missions.Impl
         {
             // Removal relies on delegate equality, because this delegate is a new instance rather
             // than the one that was added.
-            GameMessenger.RemoveEventListener(Explosive.ExplodedEN, new Action<Explosive>(OnExplosiveExploded));
+            GameMessenger.RemoveEventListener<Explosive>(Explosive.ExplodedEN, OnExplosiveExploded);
             base.FinishMission();
         }
 

@@ -348,7 +348,7 @@ namespace Classes.Impl.Voxels.Core {
 				return a.GetHashCode() ^ b.GetHashCode();
 			}
 			public override string ToString() {
-				return string.Format("[" + a.x + "," + a.y + "->" + b.x + "," + b.y + "]");
+				return "[" + a.x + "," + a.y + "->" + b.x + "," + b.y + "]";
 			}
 		}
 
