@@ -8,13 +8,13 @@ namespace Classes.Core.Effects
 		public float Displacement;
 		public Material Material;
 
-		private void OnRenderImage(RenderTexture s, RenderTexture d)
+		private void OnRenderImage(RenderTexture source, RenderTexture destination)
 		{
 			if (Camera != null && Material != null)
 			{
 				// Pushed every frame, so tweening the field alone drives the shader.
 				Material.SetFloat("_Distortion", Displacement);
-				Graphics.Blit(s, d, Material);
+				Graphics.Blit(source, destination, Material);
 			}
 		}
 	}

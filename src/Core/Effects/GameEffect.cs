@@ -18,15 +18,15 @@ namespace Classes.Core.Effects
 		{
 			get
 			{
-				T tmp = implementationInstance;
+				T instance = implementationInstance;
 				// The cast gives null if the singleton is not a T, and then the lookup runs again
 				// on every access.
-				if (tmp == null)
+				if (instance == null)
 				{
-					tmp = GameEffectsBase.Instance as T;
-					implementationInstance = tmp;
+					instance = GameEffectsBase.Instance as T;
+					implementationInstance = instance;
 				}
-				return tmp;
+				return instance;
 			}
 		}
 	}

@@ -24,7 +24,7 @@ namespace Classes.Impl.Fluid {
             }
         }
 
-        public void StartWind(float m) {
+        public void StartWind(float direction) {
             if (IsWindActive) {
                 return;
             }
@@ -33,11 +33,11 @@ namespace Classes.Impl.Fluid {
             GameEffectsBase.GetEffectInstanceInInstance<ShakeEffect>().Shake(WindShake);
 
             if (Level.Current != null && Level.Current.Metadata.IsUpsideDown) {
-                m *= -1;
+                direction *= -1;
             }
 
             FluidWind.enabled = true;
-            var yLook = 90 * m;
+            var yLook = 90 * direction;
             FluidWind.transform.SetRotationY(yLook);
 
             GameScheduler.Schedule(FluidWindDuration, () => {

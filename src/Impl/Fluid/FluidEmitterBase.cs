@@ -104,11 +104,11 @@ namespace Classes.Impl.Fluid {
             // emitter list.
             FluidController.Instance.OnEmitterCreated(this);
 
-            var l = GetComponentInParent<Level>();
-            if (l != null) {
+            var level = GetComponentInParent<Level>();
+            if (level != null) {
                 // The emitter is reparented to the enclosing Level, so it leaves its chunk but
                 // stays with the level.
-                transform.parent = l.transform;
+                transform.parent = level.transform;
             }
         }
 

@@ -170,11 +170,11 @@ namespace Classes.Impl.Levels
         /// </summary>
         public static Dictionary<int, string> ItemsStateData = new Dictionary<int, string>();
 
-        public bool HasStateForItem(LevelItemBase i) => ItemsStateData.ContainsKey(this.LevelItems.IndexOf(i));
+        public bool HasStateForItem(LevelItemBase item) => ItemsStateData.ContainsKey(this.LevelItems.IndexOf(item));
 
-        public void SetLevelItemState(LevelItemBase i, string state)
+        public void SetLevelItemState(LevelItemBase item, string state)
         {
-            int key = this.LevelItems.IndexOf(i);
+            int key = this.LevelItems.IndexOf(item);
 
             // IndexOf returns -1 for an item not in this level, and such items are ignored.
             if (key >= 0 && key < this.LevelItems.Count) ItemsStateData[key] = state;
@@ -275,11 +275,11 @@ namespace Classes.Impl.Levels
 
         void BeginLevelInternal()
         {
-            bool shouldTutorial = this.ShouldShowTutorial;
+            bool shouldShowTutorial = this.ShouldShowTutorial;
             this.IsCullingEnabled = true;
             this.ShouldSyncCurrentDepthWithFluidDepth = true;
 
-            if (!shouldTutorial)
+            if (!shouldShowTutorial)
                 this.ActivateLevel();
             else
                 this.ShowTutorialDelayed();
@@ -292,13 +292,13 @@ namespace Classes.Impl.Levels
         /// </summary>
         public void BeginLevel()
         {
-            bool isFirstAttempt = false;
+            bool withPreview = false;
 
             // While the preview plays, digging is off; ActivateLevel turns it back on after the
             // preview and any tutorial.
             if (this.ShouldShowLevelPreview)
             {
-                isFirstAttempt = true;
+                withPreview = true;
                 VoxelMapDiggingController.Instance.IsDiggingEnabled = false;
                 this.StartLevelPreview(this.BeginLevelInternal);
             }
@@ -307,7 +307,7 @@ namespace Classes.Impl.Levels
                 this.BeginLevelInternal();
             }
 
-            GameMessenger.Broadcast(Level.LevelStartedEN, isFirstAttempt);
+            GameMessenger.Broadcast(Level.LevelStartedEN, withPreview);
         }
 
         #endregion

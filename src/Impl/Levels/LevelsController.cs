@@ -134,7 +134,7 @@ namespace Classes.Impl.Levels
             return levels;
         }
 
-        int GetChunkPrefabIndex(Chunk chunk)
+        int GetOrAddChunkPrefabIndex(Chunk chunk)
         {
             // A testing chunk that is not among the prefabs is added, because the level takes its
             // chunks from ChunksPrefabs by index.
@@ -166,7 +166,7 @@ namespace Classes.Impl.Levels
             {
                 List<Chunk> chunks = testing.TestMode == LevelTestMode.SingleChunk ? new List<Chunk> { testing.SingleChunk } : testing.ChunksSequence;
 
-                metadata.ChunksIndexes = chunks.Select(this.GetChunkPrefabIndex).ToList();
+                metadata.ChunksIndexes = chunks.Select(this.GetOrAddChunkPrefabIndex).ToList();
                 metadata.IsUpsideDown = false;
                 metadata.TutorialId = null;
             }

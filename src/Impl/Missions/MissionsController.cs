@@ -142,7 +142,7 @@ namespace Classes.Impl.Missions
         /// Starts a new mission only after the current one finished in the previous level, or when
         /// there is none yet, as after launch.
         /// </summary>
-        private void OnLevelStarted()
+        private void OnLevelSetupCompleted()
         {
             if (IsCurrentMissionWasFinishedInCurrentLevel || CurrentMission == null)
             {
@@ -159,7 +159,7 @@ namespace Classes.Impl.Missions
 
         private void InitializeLevelCallbacks()
         {
-            GameMessenger.AddEventListener(Level.LevelSetupCompletedEN, OnLevelStarted);
+            GameMessenger.AddEventListener(Level.LevelSetupCompletedEN, OnLevelSetupCompleted);
             GameMessenger.AddEventListener(LevelsController.LevelCompletedEN, OnLevelCompletedOrFailed);
             GameMessenger.AddEventListener(LevelsController.LevelFailedEN, OnLevelCompletedOrFailed);
         }

@@ -124,12 +124,12 @@ namespace Classes.Impl.Missions
 
         private DelayedEvent showDelayedEvent;
 
-        public void ShowDelayed(float d)
+        public void ShowDelayed(float delay)
         {
             // Only one handle is kept, so a show still pending is cancelled before it is
             // overwritten.
             CancelShowDelayed();
-            showDelayedEvent = GameScheduler.Schedule(d, () => { Show(); });
+            showDelayedEvent = GameScheduler.Schedule(delay, () => { Show(); });
         }
 
         public void CancelShowDelayed()

@@ -16,7 +16,7 @@ namespace Classes.Impl.Utils
         {
             // Any null result short-circuits the chain: a missing mesh yields no paths, and then
             // existing colliders are left untouched.
-            ApplyPathsToPolygonCollider(BuildColliderPaths(BuildEdgesFromMesh(target)), target, addObiColliders: addObiColliders);
+            ApplyPathsToEdgeColliders(BuildColliderPaths(BuildEdgesFromMesh(target)), target, addObiColliders: addObiColliders);
         }
 
         /// <summary>
@@ -51,13 +51,12 @@ namespace Classes.Impl.Utils
                 var vertexB = vertices[triangles[i + 1]];
                 var vertexC = vertices[triangles[i + 2]];
 
-                // Each flag refers to one vertex (A, B, C), despite the pair names; an edge is
-                // kept when both of its end vertices are on the plane.
-                bool abAlign = CompareVertexZPosition(vertexA, wallZPosition);
-                bool bcAlign = CompareVertexZPosition(vertexB, wallZPosition);
-                bool caAlign = CompareVertexZPosition(vertexC, wallZPosition);
+                // Each flag refers to one vertex (A, B, C); an edge is kept when both of its end vertices are on the plane.
+                bool aOnPlane = CompareVertexZPosition(vertexA, wallZPosition);
+                bool bOnPlane = CompareVertexZPosition(vertexB, wallZPosition);
+                bool cOnPlane = CompareVertexZPosition(vertexC, wallZPosition);
 
-                if (abAlign && bcAlign)
+                if (aOnPlane && bOnPlane)
                 {
                     polyGenEdges.Add(new Edge2D()
                     {
@@ -66,7 +65,7 @@ namespace Classes.Impl.Utils
                     });
                 }
 
-                if (bcAlign && caAlign)
+                if (bOnPlane && cOnPlane)
                 {
                     polyGenEdges.Add(new Edge2D()
                     {
@@ -77,7 +76,7 @@ namespace Classes.Impl.Utils
 
                 // If all three vertices lie on the plane, all three edges of the triangle are
                 // added.
-                if (caAlign && abAlign)
+                if (cOnPlane && aOnPlane)
                 {
                     polyGenEdges.Add(new Edge2D()
                     {
@@ -188,7 +187,7 @@ namespace Classes.Impl.Utils
         /// <summary>
         /// Applies the given paths as edge colliders to the target.
         /// </summary>
-        private static void ApplyPathsToPolygonCollider(List<Vector2[]> paths, GameObject target, bool addObiColliders)
+        private static void ApplyPathsToEdgeColliders(List<Vector2[]> paths, GameObject target, bool addObiColliders)
         {
             if (paths == null)
                 return;

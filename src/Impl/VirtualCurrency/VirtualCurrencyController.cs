@@ -31,16 +31,16 @@ namespace Classes.Impl.VirtualCurrency
 			GameMessenger.AddEventListener<Gem>(Gem.CollectedEN, gem => Amount++);
 		}
 
-		public bool IsEnoughCurrencyToPurchaseItem(CustomizationItemBase i)
+		public bool IsEnoughCurrencyToPurchaseItem(CustomizationItemBase item)
 		{
-			return Amount >= i.Gems;
+			return Amount >= item.Gems;
 		}
 
-		public void PurchaseItem(CustomizationItemBase i)
+		public void PurchaseItem(CustomizationItemBase item)
 		{
 			// Without a prior IsEnoughCurrencyToPurchaseItem check, a short balance is clamped to
 			// zero instead of going negative.
-			Amount -= i.Gems;
+			Amount -= item.Gems;
 		}
 
 		private void Awake()

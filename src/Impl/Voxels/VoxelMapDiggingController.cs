@@ -248,8 +248,8 @@ namespace Classes.Impl.Voxels
             Vector3 worldPosition = g.GetTouchToWorldPoint(0.0f);
             // Squared distance: MinThreshold 0.2 means moves shorter than about 0.45 units neither
             // dig nor keep FX running.
-            float diff = (worldPosition-prevTouchPosition).sqrMagnitude;
-            if (diff < MinThreshold)
+            float sqrDistance = (worldPosition-prevTouchPosition).sqrMagnitude;
+            if (sqrDistance < MinThreshold)
             {
                 if (IsDiggingFXActive)
                 {
@@ -260,7 +260,7 @@ namespace Classes.Impl.Voxels
 
             // Performing interpolation to fill gaps between touches
 
-            if (diff < 1f && diff > MaxThreshold)
+            if (sqrDistance < 1f && sqrDistance > MaxThreshold)
             {
                 var distance = (worldPosition - prevTouchPosition).magnitude;
                 // Truncated, e.g. distance 0.5 with InterpolationStep 0.1 gives 5 points from

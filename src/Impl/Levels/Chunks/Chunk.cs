@@ -44,8 +44,8 @@ namespace Classes.Impl.Levels.Chunks
         {
             // Translates by the gap between the wanted top and the current TopAnchor, so the
             // result does not depend on where the pivot sits inside the chunk.
-            float position = yTopPosition - TopAnchor.transform.position.y;
-            transform.Translate(0f, position, 0f);
+            float offset = yTopPosition - TopAnchor.transform.position.y;
+            transform.Translate(0f, offset, 0f);
             // Centres the chunk horizontally on the camera, so an X flip mirrors it around the
             // view centre.
             transform.SetPositionX(Camera.main.transform.GetPositionX());
@@ -129,12 +129,12 @@ namespace Classes.Impl.Levels.Chunks
         public void Activate(bool isResuming = false)
         {
             // activate emitter if this is the level with discovery (not on resuming)
-            InitialTube initial_tube = transform.GetComponentInChildren<InitialTube>();
+            InitialTube initialTube = transform.GetComponentInChildren<InitialTube>();
             // When resuming, the emitter is not started again; the chunk is still marked active
             // and the event is still broadcast.
-            if (initial_tube != null && !isResuming)
+            if (initialTube != null && !isResuming)
             {
-                initial_tube.ConnectedEmitter.StartEmitting();
+                initialTube.ConnectedEmitter.StartEmitting();
             }
 
             IsActive = true;

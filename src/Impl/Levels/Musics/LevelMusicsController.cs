@@ -28,12 +28,12 @@ namespace Classes.Impl.Levels.Musics {
         public float PauseFadeOutDuration = 0.3f;
 
         public void ApplyCurrentClip () {
-            var gift = Customization.CustomizationController.Instance.GetSelectedItemOfType<Customization.MusicsCustomizationItem>();
+            var selectedMusic = Customization.CustomizationController.Instance.GetSelectedItemOfType<Customization.MusicsCustomizationItem>();
             
             // A selected music customization item wins only if it actually has a clip; otherwise a
             // random clip from Clips is used.
-            if (gift != null && gift.Clip.Clip != null) {
-                CurrentClip = gift.Clip;
+            if (selectedMusic != null && selectedMusic.Clip.Clip != null) {
+                CurrentClip = selectedMusic.Clip;
             }
             else {
                 CurrentClip = Clips.NonRecurringRandom();
@@ -83,16 +83,16 @@ namespace Classes.Impl.Levels.Musics {
 				StopWithFade();
             });
             GameMessenger.AddEventListener(UI.UILevelPopupController.ShowEN, delegate {
-                var context = UI.UILevelPopupController.Instance.CurrentActiveContent;
-                if (MusicsAudioSource != null && context != null) {
+                var content = UI.UILevelPopupController.Instance.CurrentActiveContent;
+                if (MusicsAudioSource != null && content != null) {
                     // Music pauses only for the menu in the Pause context. The cast assumes
                     // every Menu content is a UILevelMenuPopup.
-                    if (context.Type == UI.UILevelPopupContentType.Menu
-                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
+                    if (content.Type == UI.UILevelPopupContentType.Menu
+                        && ((UI.UILevelMenuPopup) content).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
                         GameScheduler.Cancel(ref delayedStart);
                     }
-                    if (context.Type == UI.UILevelPopupContentType.Menu
-                        && ((UI.UILevelMenuPopup) context).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause
+                    if (content.Type == UI.UILevelPopupContentType.Menu
+                        && ((UI.UILevelMenuPopup) content).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause
                         && MusicsAudioSource.isPlaying) {
                         // Runs on unscaled time because the popup has already paused gameplay
                         // before ShowEN is broadcast.
@@ -105,11 +105,11 @@ namespace Classes.Impl.Levels.Musics {
             GameMessenger.AddEventListener(UI.UILevelPopupController.HideEN, delegate {
                 // CurrentActiveContent is already null at HideEN, so LastShownContent is used to
                 // find out which popup closed.
-                var lastShownContext = UI.UILevelPopupController.Instance.LastShownContent;
+                var lastShownContent = UI.UILevelPopupController.Instance.LastShownContent;
                 if (MusicsAudioSource != null
-                    && lastShownContext != null
-                    && lastShownContext.Type == UI.UILevelPopupContentType.Menu
-                    && ((UI.UILevelMenuPopup) lastShownContext).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
+                    && lastShownContent != null
+                    && lastShownContent.Type == UI.UILevelPopupContentType.Menu
+                    && ((UI.UILevelMenuPopup) lastShownContent).CurrentContext == UI.UILevelMenuPopup.LevelMenuContext.Pause) {
                     StartWithFade();
                 }
             });

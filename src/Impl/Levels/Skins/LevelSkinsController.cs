@@ -30,9 +30,9 @@ namespace Classes.Impl.Levels.Skins {
 							public LevelSkin GetSkinForLevel(int levelNumber){
 								// Exclusive per-level skins take priority over the rotating list;
 								// the first entry for a level number wins.
-								var kostylSkin = LevelsExclusiveSkins.FirstOrDefault(skin => skin.LevelNumber == levelNumber);
-								if (kostylSkin != null)
-									return kostylSkin.Skin;
+								var exclusiveSkin = LevelsExclusiveSkins.FirstOrDefault(skin => skin.LevelNumber == levelNumber);
+								if (exclusiveSkin != null)
+									return exclusiveSkin.Skin;
 								
 								// Integer division groups levels in blocks of LevelsPerSkin, and
 								// Mathf.Repeat wraps the index. For example, level 23 with 5 per

@@ -68,26 +68,26 @@ namespace Classes.Impl.Levels.UI {
 																	/// </summary>
 								public UILevelPopupContent SetupContent(UILevelPopupContentType contentType, object contentModel){
 									//находим класс дочерний UILevelPopupContent с типом contentType (например Menu) и назначаем model:
-									var mostMatched = GetContentByType(contentType);
+									var matchedContent = GetContentByType(contentType);
 										// When the type is missing, the other contents stay as
 										// they were and the caller gets null; Show() then animates
 										// without a sound.
-										if (mostMatched == null) {
+										if (matchedContent == null) {
 											Debug.LogWarning("SetupContent(): " + contentType + " not found");
 											return null;
 										}
 										
 										//отключаем все дочерние UILevelPopupContent кроме контента с типом contentType (например Menu)
-										Contents.ForEach(content => content.gameObject.SetActive(content == mostMatched));
+										Contents.ForEach(content => content.gameObject.SetActive(content == matchedContent));
 									
 									
 									// Order matters: the model is set before input is enabled and
 									// before OnShowStarted(), so both see the new model.
-									mostMatched.SetupModel(contentModel);
-									mostMatched.EnableInput();
-									mostMatched.OnShowStarted();
+									matchedContent.SetupModel(contentModel);
+									matchedContent.EnableInput();
+									matchedContent.OnShowStarted();
 									
-									return mostMatched;
+									return matchedContent;
 								}
 								
 																/// <summary>

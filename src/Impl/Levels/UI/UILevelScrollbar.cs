@@ -142,18 +142,18 @@ namespace Classes.Impl.Levels.UI {
 																	/// с размером level
 																	/// </summary>
 						public void Setup(){
-							var l = LevelsController.Instance.CurrentLevel;
-							if (l == null){
+							var level = LevelsController.Instance.CurrentLevel;
+							if (level == null){
 								Debug.Log("Scrollbar.Setup(): level == null");
 								return;
 							}
 							// The bar is positioned before its size is set; the size is the
 							// visible part of the level.
-							this.Value = GetValueFromDepth(l.CurrentCameraDepth);
+							this.Value = GetValueFromDepth(level.CurrentCameraDepth);
 							
 							
 							float cameraHeight = Camera.main.OrthographicBounds().size.y;
-							float levelHeight = Mathf.Abs(l.TopAnchor.position.y - l.BottomAnchor.position.y);
+							float levelHeight = Mathf.Abs(level.TopAnchor.position.y - level.BottomAnchor.position.y);
 							
 							// For example, a camera height of 10 over a level height of 40 gives a
 							// handle size of 0.25. Unity clamps the size to 0..1.

@@ -35,9 +35,9 @@ namespace Classes.Impl.Levels.UpsideDown
         private void PerformGlitch(System.Action glitchStarted = null, System.Action glitchAction = null, System.Action glitchDisabled = null)
         {
             var delay = GlitchActionDelay;
-            var iWN = GlitchWhiteNoiseIntensity;
-            var iWaN = GlitchWaveNoiseIntensity;
-            var iRGB = GlitchRGBShiftIntensity;
+            var whiteNoiseIntensity = GlitchWhiteNoiseIntensity;
+            var waveNoiseIntensity = GlitchWaveNoiseIntensity;
+            var rgbShiftIntensity = GlitchRGBShiftIntensity;
 
             // Reset to zero before enabling so the effect fades in rather than popping at full
             // strength.
@@ -51,9 +51,9 @@ namespace Classes.Impl.Levels.UpsideDown
 
             SoundController.Instance.Play(GlitchSound);
 
-            DOTween.To(() => Shader.WhiteNoiseIntensity, (value) => Shader.WhiteNoiseIntensity = value, iWN, delay).SetLoops(2, LoopType.Yoyo);
-            DOTween.To(() => Shader.WaveNoiseIntensity, (value) => Shader.WaveNoiseIntensity = value, iWaN, delay).SetLoops(2, LoopType.Yoyo);
-            DOTween.To(() => Shader.RGBShiftIntensity, (value) => Shader.RGBShiftIntensity = value, iRGB, delay).SetLoops(2, LoopType.Yoyo);
+            DOTween.To(() => Shader.WhiteNoiseIntensity, (value) => Shader.WhiteNoiseIntensity = value, whiteNoiseIntensity, delay).SetLoops(2, LoopType.Yoyo);
+            DOTween.To(() => Shader.WaveNoiseIntensity, (value) => Shader.WaveNoiseIntensity = value, waveNoiseIntensity, delay).SetLoops(2, LoopType.Yoyo);
+            DOTween.To(() => Shader.RGBShiftIntensity, (value) => Shader.RGBShiftIntensity = value, rgbShiftIntensity, delay).SetLoops(2, LoopType.Yoyo);
 
             // Runs the action when the noise is at its strongest, so the change is masked by the
             // glitch.

@@ -99,7 +99,7 @@ namespace Classes.Impl.Voxels.Core {
 		public void FlipCollisionPoints()
         {
 			// Only active colliders are mirrored. Inactive ones keep their old points until
-			// ApplyPathsToPolygonCollider rewrites them.
+			// ApplyPathsToEdgeColliders rewrites them.
 			foreach (VoxelGridCollisionPoolObject poolObject in PoolObjects)
             {
 				if (!poolObject.IsActive) continue;
@@ -128,13 +128,13 @@ namespace Classes.Impl.Voxels.Core {
 		public void CreateEdgeColliders2DForGameObject (bool addObiColliders = true) {
 			List<Edge2D> edges = BuildEdgesFromMesh();
 			List<Vector2[]> paths = BuildColliderPaths(edges);
-			ApplyPathsToPolygonCollider(paths, addObiColliders);
+			ApplyPathsToEdgeColliders(paths, addObiColliders);
 		}
 		private List<Edge2D> BuildEdgesFromMesh()
 		{
 			Mesh mesh = GridWall.GetComponent<MeshFilter> ().sharedMesh;
 			if (mesh == null) {
-				// A null result passes through BuildColliderPaths and ApplyPathsToPolygonCollider,
+				// A null result passes through BuildColliderPaths and ApplyPathsToEdgeColliders,
 				// which then leave the colliders untouched.
 				return null;
 			}
@@ -250,7 +250,7 @@ namespace Classes.Impl.Voxels.Core {
 
 			return paths;
 		}
-		private void ApplyPathsToPolygonCollider (List<Vector2[]> paths, bool addObiColliders) {
+		private void ApplyPathsToEdgeColliders (List<Vector2[]> paths, bool addObiColliders) {
 			// add created paths to polygon collider points
 			if (paths == null) {
 				return;
@@ -338,9 +338,9 @@ namespace Classes.Impl.Voxels.Core {
 			public Vector3 b;
 			public override bool Equals(object obj) {
 				if (obj is Edge2D) {
-					Edge2D m = (Edge2D)obj;
+					Edge2D other = (Edge2D)obj;
 					// Equality ignores direction, and the XOR hash is symmetric to match.
-					return ((m.a == a && m.b == b) || (m.b == a && m.a == b));
+					return ((other.a == a && other.b == b) || (other.b == a && other.a == b));
 				}
 				return false;
 			}

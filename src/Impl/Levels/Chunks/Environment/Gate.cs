@@ -155,12 +155,12 @@ namespace Classes.Impl.Levels.Chunks.Environment
 
 
             float angle;
-            float x = Mathf.Abs(pos1.y - pos2.y);
-            float y = Mathf.Abs(pos1.x - pos2.x);
+            float dy = Mathf.Abs(pos1.y - pos2.y);
+            float dx = Mathf.Abs(pos1.x - pos2.x);
             // Slope of the anchor line, made negative when the line falls from left to right. With
             // anchors (0,0) and (1,1) the slope is 1 and the angle is 45°. Vertical anchors give a
             // division by zero, and Atan of infinity is 90°.
-            angle = x / y;
+            angle = dy / dx;
             if ((pos1.y < pos2.y && pos1.x > pos2.x) || (pos2.y < pos1.y && pos2.x > pos1.x))
             {
                 angle = -angle;

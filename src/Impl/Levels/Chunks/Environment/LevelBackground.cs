@@ -48,8 +48,8 @@ namespace Classes.Impl.Levels.Chunks.Environment
             }
 
             float newPos = GameplayController.Instance.Camera.transform.GetPositionY();
-            float position = (previousCameraPosition - newPos) * ParallaxVelocity;
-            transform.Translate(0f, position, 0f);
+            float offset = (previousCameraPosition - newPos) * ParallaxVelocity;
+            transform.Translate(0f, offset, 0f);
 
             previousCameraPosition = newPos;
         }

@@ -110,9 +110,9 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem
         public override void HideAndDestroy()
         {
             if (UIFillPercentageLabel) {
-                var cv = UIFillPercentageLabel.GetComponentInParent<CanvasGroup>();
-                if (cv != null) {
-                    cv.DOFade(0, HideAndDestroyTime * 0.7f);
+                var canvasGroup = UIFillPercentageLabel.GetComponentInParent<CanvasGroup>();
+                if (canvasGroup != null) {
+                    canvasGroup.DOFade(0, HideAndDestroyTime * 0.7f);
                 }
             }
             base.HideAndDestroy();

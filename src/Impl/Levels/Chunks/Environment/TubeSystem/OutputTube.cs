@@ -25,9 +25,9 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem {
 
             // Emitting means the emitter is enabled with speed above zero; FluidEmitterBase sets
             // speed to 0 once all particles are out.
-            var isEmmits = ConnectedEmitter.ObiEmitter.enabled && ConnectedEmitter.ObiEmitter.speed > 0;
+            var isEmitting = ConnectedEmitter.ObiEmitter.enabled && ConnectedEmitter.ObiEmitter.speed > 0;
             // ShakePower is set every frame here because the base class resets it in LateUpdate.
-            ShakePower = isEmmits ? ShakePowerWhenEmitting : 0;
+            ShakePower = isEmitting ? ShakePowerWhenEmitting : 0;
 
             base.UpdateShake();
             
@@ -39,10 +39,10 @@ namespace Classes.Impl.Levels.Chunks.Environment.TubeSystem {
             if (ConnectedEmitter == null) {
                 return;
             }
-            var isEmmits = ConnectedEmitter.ObiEmitter.enabled && ConnectedEmitter.ObiEmitter.speed > 0;
-            if (isEmmits && !IsFluidSoundPlaying) {
+            var isEmitting = ConnectedEmitter.ObiEmitter.enabled && ConnectedEmitter.ObiEmitter.speed > 0;
+            if (isEmitting && !IsFluidSoundPlaying) {
                 StartFluidSound();
-            } else if (!isEmmits && IsFluidSoundPlaying) {
+            } else if (!isEmitting && IsFluidSoundPlaying) {
                 StopFluidSound();
             }
         }
