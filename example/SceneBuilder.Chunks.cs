@@ -13,7 +13,6 @@ using Classes.Impl.Levels.Chunks.Environment.TubeSystem;
 using Classes.Impl.Voxels;
 using Classes.Impl.Voxels.Core;
 using DG.Tweening;
-using Extensions.Demigiant.DOTweenPro;
 using Obi;
 using TMPro;
 using UnityEngine;

@@ -1,8 +1,7 @@
 // Stand-in for DOTween Pro's DOTweenAnimation: an inspector-set tween of its own transform, played by DOPlay.
-using DG.Tweening;
 using UnityEngine;
 
-namespace Extensions.Demigiant.DOTweenPro
+namespace DG.Tweening
 {
     public class DOTweenAnimation : MonoBehaviour
     {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Extensions.Demigiant.DOTweenPro;
+using DG.Tweening;
 using UnityEngine.UI;
 
 using Classes.Core;
