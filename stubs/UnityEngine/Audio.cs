@@ -72,12 +72,9 @@ namespace UnityEngine
             }
         }
 
-        public static float volume { get; set; } = 1f;
-
         internal static void Reset()
         {
             s_Pause = false;
-            volume = 1f;
         }
     }
 }

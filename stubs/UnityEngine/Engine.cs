@@ -18,7 +18,6 @@ namespace UnityEngine.Host
         public static int ScreenWidth { get; } = 1080;
         public static int ScreenHeight { get; } = 1920;
         public static bool GyroscopeSupported { get; set; }
-        public static Quaternion GyroscopeAttitude { get; } = Quaternion.identity;
 
         // What Application.persistentDataPath returns; the folder is created on demand.
         public static string PersistentDataPath

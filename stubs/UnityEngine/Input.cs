@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input: keys and the gyroscope as the host (Engine.SetKey, Engine.Gyroscope*) sets them.
+// Stand-in for Unity's Input: keys and the gyroscope as the host (Engine.SetKey, Engine.GyroscopeSupported) sets them.
 using System.Collections.Generic;
 using UnityEngine.Host;
 
@@ -30,7 +30,7 @@ namespace UnityEngine
         }
     }
 
-    // The device stays still: only the attitude the host sets changes; rates and user acceleration are zero.
+    // The device stays still: the attitude is the identity; rates and user acceleration are zero.
     public class Gyroscope
     {
         internal bool m_Enabled;
@@ -41,7 +41,7 @@ namespace UnityEngine
             set => m_Enabled = value && Engine.GyroscopeSupported;
         }
 
-        public Quaternion attitude => enabled ? Engine.GyroscopeAttitude : Quaternion.identity;
+        public Quaternion attitude => Quaternion.identity;
         public Vector3 gravity => enabled ? Quaternion.Inverse(attitude) * new Vector3(0f, 0f, -1f) : Vector3.zero;
         public Vector3 rotationRate => Vector3.zero;
         public Vector3 rotationRateUnbiased => Vector3.zero;
