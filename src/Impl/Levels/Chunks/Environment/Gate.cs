@@ -166,7 +166,7 @@ namespace Classes.Impl.Levels.Chunks.Environment
                 angle = -angle;
             }
 
-            angle = (180 / Mathf.PI) * Mathf.Atan(angle);
+            angle = Mathf.Rad2Deg * Mathf.Atan(angle);
 
             collider.transform.Rotate(0, 0, angle);
 
