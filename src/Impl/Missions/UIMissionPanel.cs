@@ -51,7 +51,7 @@ namespace Classes.Impl.Missions
                 return;
             }
             // Stored rank 0 is shown as rank 1.
-            HeaderText.text = "RANK " + (MissionsController.Instance.CurrentRank + 1);  // stored rank 0 is shown as 1
+            HeaderText.text = "RANK " + (MissionsController.Instance.CurrentRank + 1);
             MissionInfoText.text = MissionsController.Instance.CurrentMission.ToString();
             MissionActiveRoot.gameObject.SetActive(true);
             MissionCompletedRoot.gameObject.SetActive(false);
