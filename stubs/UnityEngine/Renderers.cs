@@ -5,16 +5,7 @@ namespace UnityEngine
 {
     public class Renderer : Component
     {
-        private Material m_Material;
-
-        public Material sharedMaterial
-        {
-            get => m_Material;
-            set
-            {
-                m_Material = value;
-            }
-        }
+        public Material sharedMaterial { get; set; }
     }
 
     public sealed class SpriteRenderer : Renderer

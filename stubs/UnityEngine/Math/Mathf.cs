@@ -39,7 +39,7 @@ namespace UnityEngine
         /// <summary>Equal within a relative tolerance of 1e-6, or 8 * Epsilon near zero.</summary>
         public static bool Approximately(float a, float b)
         {
-            return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
         }
 
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
