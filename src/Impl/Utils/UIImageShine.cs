@@ -9,6 +9,8 @@ namespace Classes.Impl.Utils
     {
         public float ShineTime = 0.7f;
 
+        private Tween shineTween;
+
         private void OnEnable()
         {
 
@@ -48,8 +50,6 @@ namespace Classes.Impl.Utils
                 .SetLoops(-1)
                 .SetUpdate(true);
         }
-
-        private Tween shineTween;
 
         private void OnDestroy()
         {
